@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class OptionControl : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+public class CharacterControl : MonoBehaviour
+{
+    public Transform EnemyTrans;
+    public Transform PlayerTrans;
+
+    private Character enemyCharacter;
+    private Character playerCharacter;
+
+    public void Initialize(GameObject player, GameObject enemy)
+    {
+        if (player != null)
+        {
+            GameObject plyer = Instantiate(player, PlayerTrans);
+            plyer.transform.localEulerAngles = Vector3.zero;
+            plyer.transform.localPosition = Vector3.zero;
+
+            plyer.layer = LayerMask.NameToLayer("UI");
+            for (int i = 0; i < plyer.transform.childCount; i++)
+            {
+                plyer.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("UI");
+            }
+
+            plyer.transform.localScale = new Vector3(80.0f, 80.0f, 80.0f);
+            plyer.AddComponent<Character>();
+            playerCharacter = plyer.GetComponent<Character>();
+            playerCharacter.Initialize(false);
+        }
+
+        if (enemy != null)
+        {
+            GameObject enemyGo = Instantiate(enemy, EnemyTrans);
+            enemyGo.transform.localEulerAngles = Vector3.zero;
+            enemyGo.transform.localPosition = Vector3.zero;
+
+            enemyGo.layer = LayerMask.NameToLayer("UI");
+            for (int i = 0; i < enemyGo.transform.childCount; i++)
+            {
+                enemyGo.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("UI");
+            }
+
+            enemyGo.transform.localScale = new Vector3(80.0f, 80.0f, 80.0f);
+            enemyGo.AddComponent<Character>();
+            enemyCharacter = enemyGo.GetComponent<Character>();
+            enemyCharacter.Initialize(true);
+        }
+    }
+
+    public void AttackEnemy(bool normalAttack)
+    {
+        if (normalAttack)
+        {
+            enemyCharacter.PlayAnim(Character.ACTION.DAMAGE);
+        }
+        else
+        {
+            enemyCharacter.PlayAnim(Character.ACTION.DAMAGE_BIG);
+        }
+
+        playerCharacter.PlayAnim(Character.ACTION.ATTACK);
+    }
+
+    public void PlayerDamaged(bool normalAttack)
+    {
+        enemyCharacter.PlayAnim(Character.ACTION.ATTACK);
+
+        if (normalAttack)
+        {
+            playerCharacter.PlayAnim(Character.ACTION.DAMAGE);
+        }
+        else
+        {
+            playerCharacter.PlayAnim(Character.ACTION.DAMAGE_BIG);
+        }
+    }
+
+    public void Dead(bool isEnemy)
+    {
+        if (isEnemy)
+        {
+            enemyCharacter.PlayAnim(Character.ACTION.DIE);
+        }
+        else
+        {
+            playerCharacter.PlayAnim(Character.ACTION.DIE);
+        }
+    }
+}
