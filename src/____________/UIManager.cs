@@ -200,7 +200,7 @@ public class UIManager : MonoBehaviour
 
             #region 기물파손 : 보상형 2
             DataManager.Instance.UpdateDiamondData(IngameManager.Instance.GetRewardADsDia(), 
-                IngameManager.Instance.Win ? TrackController.INGAME_MONEY.RewardAttackWinDiamond : TrackController.INGAME_MONEY.RewardAttackFailDiamond);
+                IngameManager.Instance.Win ? TrackController.INGAME_MONEY.GAMEOVER_WIN_ADS : TrackController.INGAME_MONEY.GAMEOVER_LOSE_ADS);
             #endregion
 
             StartCoroutine(ShowRecoupEffect(IngameManager.Instance.GetRewardADsDia()));
@@ -486,7 +486,7 @@ public class UIManager : MonoBehaviour
         {
             temp = "GREAT\n";
         }
-        else if (atkType == AttackControl.DESTROY_TYPE.LINE)
+        else if (atkType == AttackControl.DESTROY_TYPE.LINE_ONE)
         {
             temp = "COOL\n";
         }

@@ -21,6 +21,7 @@ public class TapjoyEvent : MonoBehaviour
         {
             Tapjoy.OnConnectSuccess += HandleConnectSuccess;
             Tapjoy.OnConnectFailure += HandleConnectFailure;
+            _isInitTapjoy = true;
         }
         placements = place;
     }

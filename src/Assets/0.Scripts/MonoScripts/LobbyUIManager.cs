@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Pritavel.ADxEvent;
-using Pritavel.MultiPlatformBilling;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Pritavel.SocialUtility;

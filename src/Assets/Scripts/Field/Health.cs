@@ -6,7 +6,7 @@ public class Health : MonoBehaviour
     public int CurrHealth { get; private set; }
     public int MaxHealth { get; private set; }
 
-    public void Initialize(int max, bool isplr)
+    public void Initialize(int max, bool isplr = true)
     {
         CurrHealth = max;
         MaxHealth = max;

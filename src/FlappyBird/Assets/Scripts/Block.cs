@@ -106,7 +106,7 @@ public class Block : MonoBehaviour
         transform.localEulerAngles = new Vector3(0.0f, 35f, 0.0f);
     }
 
-    public void Create(bool stoneMix, bool mustNormal)
+    public void Create(bool stoneMix = false, bool mustNormal = false)
     {
         bool attackBlock = false;
         bool stoneMode = false;

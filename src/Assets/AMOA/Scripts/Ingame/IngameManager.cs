@@ -727,7 +727,7 @@ public class IngameManager : MonoBehaviour
 		{
 			return;
 		}
-		if(CurrentBlock.BlockType>=Block.TYPE.TWO_VERTICAL)
+		if(CurrentBlock.BlockType>=Block.TYPE.UP_CENTER)
 		{
 			return;
 		}
@@ -1023,7 +1023,7 @@ public class IngameManager : MonoBehaviour
 			mlist[i].clear = true;
 		}
 		CurStageCount = missionCtrl.GetMaxStage() + 1;
-		StateCtrl.StateChange((StateController.STATE)((FreeMode) ? StateController.STATE.MISSION_COMPLETE : StateController.STATE.THEME_COMPLETE));
+		StateCtrl.StateChange(StateController.STATE.MISSION_UPDATE);
 	}
 
 	//DEBUG 용 함수 : 점수 100점 추가.

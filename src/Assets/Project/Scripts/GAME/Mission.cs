@@ -5,6 +5,7 @@ public class Mission
 
     public enum MISSION_TYPE
     {
+        NONE = -1,
         SCORE = 0,
         TIME_ATTACK, 
         COMBO,

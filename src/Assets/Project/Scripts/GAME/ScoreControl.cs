@@ -82,7 +82,7 @@ public class ScoreControl : MonoBehaviour
 	}
 
 	//스코어 추가 
-	public void AddScore( TYPE type , int basic )
+	public void AddScore( TYPE type , int basic = 0 )
 	{
 		int scoreVal;
 		var wave = (WaveCount - 1);

@@ -158,7 +158,7 @@ public class LobbyManager : MonoBehaviour
     void ShowDailyGiftPopup()
     {
 
-        string time = Timer.Instance.GetCurrentTime();
+        Timer.Instance.GetCurrentTime();
         if (!DataManager.Instance.PlayGameOnce)
         {
             return;
