@@ -300,6 +300,7 @@ public class UIManager : MonoBehaviour
         yield return StartCoroutine(ShowScoreEffect(1f));
         yield return new WaitForSeconds(1f);
         ShowParticle(isWin, false);
+        StartCoroutine(ShowDiaEffect(isWin));
 
         BackToLobbyBtn.SetActive(true);
     }

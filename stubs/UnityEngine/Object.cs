@@ -117,13 +117,13 @@ namespace UnityEngine
             {
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (engine || IsSerialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
+                    if (engine && !f.IsInitOnly || IsSerialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map, 0)); // a clone's Animator gets its own parameters
             }
             if (from is Behaviour b) ((Behaviour)to).enabledValue = b.enabled;
         }
 
         static bool IsSerialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
         static object CopyValue(object value, Dictionary<Object, Object> map, int depth)

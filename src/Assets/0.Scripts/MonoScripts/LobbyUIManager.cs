@@ -341,6 +341,7 @@ public class LobbyUIManager : MonoBehaviour
 
     public void UpdateDiamond()
     {
+        DiamondText.text = DataManager.Instance.Diamond.ToString();
     }
 
     public void ShowBuyItemPopup(bool show)

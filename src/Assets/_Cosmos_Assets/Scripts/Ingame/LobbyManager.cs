@@ -69,6 +69,7 @@ public class LobbyManager : MonoBehaviour
 
     void Start()
     {
+        ShowDailyGiftPopup();
     }
 
     void InitializeLobby()
@@ -166,7 +167,6 @@ public class LobbyManager : MonoBehaviour
 
         if (Timer.Instance.IsDayPassed())
         {
-            DataManager.Instance.UpdateDiamondData(DailyRewardDiamond, TrackController.INGAME_MONEY.DAILY);
             UImanager.UpdateDiamond();
             UImanager.ShowDailyReward();
             Timer.Instance.SaveCurrentSeconds();
