@@ -49,8 +49,8 @@ namespace Example
             UIManager ui = BuildIngameUI(r, prefabs, gm);
             gm.UImanager = ui;
 
-            // the game's parts, one object each, named after their class
-            Transform t = gm.transform;
+            // the game's parts, one object each, named after their class; they wake before IngameManager starts the game
+            Transform t = Kit.Obj("Game", r).transform;
             gm.StateCtrl = Kit.Add<StateController>(t, "StateController");
             gm.AfterDrops = Kit.Add<AfterDrop>(t, "AfterDrop");
             gm.Matchlogics = Kit.Add<MatchLogic>(t, "MatchLogic");
@@ -73,6 +73,7 @@ namespace Example
             touch.TouchCamera = cam.CurrCam;
             Kit.Wire(Kit.Add<CharacterControl>(r, "CharacterControl"));
 
+            gm.transform.SetAsLastSibling();
             gm.gameObject.SetActive(true);
             root.SetActive(true);
         }

@@ -246,7 +246,7 @@ public class MissionControl : MonoBehaviour
 
         if (freeMode)
         {
-            FreeScoreCheck(score * 10);
+            FreeScoreCheck(IngameManager.Instance.ScoreCtrl.Score * 10);
             return;
         }
 

@@ -307,6 +307,7 @@ public class IngameManager : MonoBehaviour
 		Util.RemoveAllChild(NextBlockTrans);
 
 		UImanager.OnRestartClick();
+		CurStageCount = 1;
 		InitIngameSystem();
 	}
 
@@ -429,7 +430,6 @@ public class IngameManager : MonoBehaviour
 
     private void InitBlockColor()
     {
-        if (ColorThree == null)
         {
             ColorThree = new List<Block.COLOR>();
             ColorFour = new List<Block.COLOR>();
