@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 
 namespace Example
 {
@@ -18,12 +17,8 @@ namespace Example
             Transform r = root.transform;
             Transform prefabs = Kit.Obj("IngamePrefabs", r, false).transform;
 
-            var camGo = Kit.Obj("Main Camera", r, true, typeof(Camera), typeof(Blur), typeof(ColorEffect), typeof(MainCameraCtrl));
-            var cam = camGo.GetComponent<MainCameraCtrl>();
-            cam.CurrCam = camGo.GetComponent<Camera>();
-            cam.Blur = camGo.GetComponent<Blur>();
+            MainCameraCtrl cam = MainCamera(r);
             cam.Blur.enabled = false;
-            cam.ColorEff = camGo.GetComponent<ColorEffect>();
             cam.CameraBackHeight = 9;
             cam.CamY = 8f; cam.XAngle = 20f; cam.OrthoSize = 10f; cam.ShakeVal = 2f;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using UnityEditor.Events;
-using UnityStandardAssets.ImageEffects;
 using BUTTON = LobbyUIManager.BUTTON;
 
 namespace Example
@@ -19,11 +18,7 @@ namespace Example
             lobby.Options = Kit.Add<OptionControl>(root, "Options");
             Transform templates = Kit.Obj("Templates", root, false).transform;
 
-            GameObject camObj = Kit.Obj("Main Camera", root, true, typeof(Camera), typeof(Blur), typeof(ColorEffect), typeof(MainCameraCtrl));
-            var cam = camObj.GetComponent<MainCameraCtrl>();
-            cam.CurrCam = camObj.GetComponent<Camera>();
-            cam.Blur = camObj.GetComponent<Blur>();
-            cam.ColorEff = camObj.GetComponent<ColorEffect>();
+            MainCameraCtrl cam = MainCamera(root);
 
             Transform canvas = Kit.Obj("Canvas", root).transform;
             var ui = Kit.Add<LobbyUIManager>(canvas, "LobbyUIManager");

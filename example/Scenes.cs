@@ -2,6 +2,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Pritavel.SocialUtility;
+using UnityStandardAssets.ImageEffects;
 
 namespace Example
 {
@@ -46,6 +47,17 @@ namespace Example
             data.StoreDiamonds = Prefabs.StoreDiamonds(PrefabHolder);
             data.DiaAdsRewards = Prefabs.DiaAdsRewards(PrefabHolder);
             root.SetActive(true);
+        }
+
+        // The scene's main camera with its image effects, as MainCameraCtrl uses them.
+        static MainCameraCtrl MainCamera(Transform root)
+        {
+            GameObject go = Kit.Obj("Main Camera", root, true, typeof(Camera), typeof(Blur), typeof(ColorEffect), typeof(MainCameraCtrl));
+            var cam = go.GetComponent<MainCameraCtrl>();
+            cam.CurrCam = go.GetComponent<Camera>();
+            cam.Blur = go.GetComponent<Blur>();
+            cam.ColorEff = go.GetComponent<ColorEffect>();
+            return cam;
         }
 
         static AudioClip[] Clips(string name, int count)

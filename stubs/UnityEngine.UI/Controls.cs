@@ -1,5 +1,5 @@
 // Stand-in for Unity UI (UnityEngine.UI): the controls Selectable, Button, Slider and InputField;
-// clicks and value changes reach their UnityEvents, nothing is drawn.
+// a slider's value changes reach its UnityEvent, nothing is drawn.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -9,11 +9,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable
-    {
-        [System.Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Slider : Selectable
     {

@@ -1,14 +1,12 @@
-// Stand-in for Unity's events (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners
-// (not copied by Instantiate) and editor-wired persistent calls (copied, targets remapped to the clones).
+// Stand-in for Unity's events (UnityEngine.Events): UnityEvents that call what was wired to them in the editor
+// (persistent calls, copied by Instantiate with their targets remapped to the clones).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
@@ -23,14 +21,7 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Runtime listeners live outside the event's fields, so a copied event starts without them (as in Unity).
-        static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> runtime = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
         internal List<PersistentCall> persistentCalls; // internal, not private: the engine copies it into clones
-
-        List<Delegate> Listeners => runtime.GetValue(this, _ => new List<Delegate>());
-        protected void Add(Delegate d) { if (d != null) Listeners.Add(d); }
-        protected void Remove(Delegate d) => Listeners.Remove(d);
-        public void RemoveAllListeners() => Listeners.Clear();
 
         internal void AddPersistent(Delegate d)
         {
@@ -40,38 +31,25 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(params object[] args)
         {
+            if (persistentCalls == null) return;
             try
             {
-                if (persistentCalls != null)
-                    foreach (PersistentCall call in persistentCalls.ToArray())
-                        if (call.target != null) call.method.Invoke(call.target, args);
-                foreach (Delegate d in Listeners.ToArray()) d.DynamicInvoke(args);
+                foreach (PersistentCall call in persistentCalls.ToArray())
+                    if (call.target != null) call.method.Invoke(call.target, args);
             }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
     }
 
     [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() => InvokeAll();
-    }
-
-    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(arg0);
     }
 
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) => InvokeAll(arg0, arg1);
     }
 }
@@ -83,7 +61,6 @@ namespace UnityEditor.Events
     // What wiring an event in the inspector does: the host (in the editor's place) adds calls that Instantiate copies.
     public static class UnityEventTools
     {
-        public static void AddPersistentListener(UnityEvent ev, UnityAction call) => ev.AddPersistent(call);
         public static void AddPersistentListener<T0>(UnityEvent<T0> ev, UnityAction<T0> call) => ev.AddPersistent(call);
         public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> ev, UnityAction<T0, T1> call) => ev.AddPersistent(call);
     }

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool dontDestroyOnLoad;
         public int layer;
-        public string tag = "Untagged";
         public Transform transform { get; private set; }
 
         public GameObject() : this("New Game Object") { }
@@ -46,7 +45,7 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             activeSelfValue = value;
             if (activeInHierarchy && !was) Host.Activate(this);
-            else if (was && !activeInHierarchy) Host.Deactivate(this, false);
+            else if (was && !activeInHierarchy) Host.Deactivate(this);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -61,7 +60,6 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -75,8 +73,6 @@ namespace UnityEngine
             found.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform.children) Collect(child.gameObject, includeInactive, found);
         }
-
-        public bool CompareTag(string value) => tag == value;
 
         // Finds an active object by name, or by a path such as "Canvas/Panel".
         public static GameObject Find(string name)

@@ -133,7 +133,7 @@ namespace UnityEngine
             if (mb.enabled && !mb.onEnableCalled && mb.gameObject.activeInHierarchy) { mb.onEnableCalled = true; Call(mb, "OnEnable"); }
         }
 
-        internal static void Deactivate(GameObject go, bool destroying)
+        internal static void Deactivate(GameObject go)
         {
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
             {
@@ -141,7 +141,7 @@ namespace UnityEngine
                 StopCoroutines(c => c.owner == mb);
             }
             foreach (Transform child in go.transform.children.ToArray())
-                if (child.gameObject.activeSelf) Deactivate(child.gameObject, destroying);
+                if (child.gameObject.activeSelf) Deactivate(child.gameObject);
         }
 
         internal static void Disable(MonoBehaviour mb)
@@ -162,7 +162,7 @@ namespace UnityEngine
             if (obj is null || obj.destroyed) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy) Deactivate(go, true);
+                if (go.activeInHierarchy) Deactivate(go);
                 MarkDestroyed(go);
                 if (go.transform.parentValue != null) go.transform.parentValue.children.Remove(go.transform);
                 else roots.Remove(go);

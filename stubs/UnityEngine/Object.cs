@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -28,7 +27,6 @@ namespace UnityEngine
         public override string ToString() => name;
 
         public static void Destroy(Object obj, float t = 0f) => Host.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -36,33 +34,17 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T FindObjectOfType<T>() where T : Object
         {
-            var found = new List<T>();
             foreach (GameObject go in Host.AllObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (go is T g) found.Add(g);
-                foreach (Component c in go.components)
-                    if (c is T t && (!(c is Behaviour b) || b.enabled)) found.Add(t);
-            }
-            return found.ToArray();
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is T t && (!(c is Behaviour b) || b.enabled)) return t;
+            return null;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = Instantiate(original, null, false);
-            Transform t = clone is GameObject go ? go.transform : (clone as Component).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return clone;
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        // The clone keeps the original's local position, rotation and scale under its new parent.
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -71,13 +53,7 @@ namespace UnityEngine
             clone.name = source.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-            Transform st = source.transform, ct = clone.transform;
-            if (instantiateInWorldSpace && parent != null)
-            {
-                ct.SetParentQuiet(parent);
-                ct.position = st.position; ct.rotation = st.rotation;
-            }
-            else if (parent != null) ct.SetParentQuiet(parent);
+            if (parent != null) clone.transform.SetParentQuiet(parent);
             else Host.AddRoot(clone);
             clone.activeSelfValue = source.activeSelf;
             if (clone.activeInHierarchy) Host.Activate(clone);
@@ -89,7 +65,6 @@ namespace UnityEngine
             var clone = new GameObject(source.name, source.transform is RectTransform, false);
             clone.activeSelfValue = false;
             clone.layer = source.layer;
-            clone.tag = source.tag;
             map[source] = clone;
             map[source.transform] = clone.transform;
             source.transform.CopyLocalTo(clone.transform);

@@ -6,10 +6,8 @@ namespace UnityEngine
         public const float FrameStep = 1f / 60f;
         public static float timeScale = 1f;
         public static float deltaTime => FrameStep * timeScale;
-        public static float unscaledDeltaTime => FrameStep;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         Vector3 localScaleValue = Vector3.one;
 
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
-        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
         public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue = Quaternion.Euler(value); }
 
@@ -41,11 +40,6 @@ namespace UnityEngine
             Vector3 p = parentValue == null ? point : parentValue.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(localRotationValue) * (p - localPositionValue), localScaleValue);
         }
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = localRotationValue * Vector3.Scale(localScaleValue, vector);
-            return parentValue == null ? v : parentValue.TransformVector(v);
-        }
         public Vector3 InverseTransformVector(Vector3 vector)
         {
             Vector3 v = parentValue == null ? vector : parentValue.InverseTransformVector(vector);
@@ -54,7 +48,7 @@ namespace UnityEngine
         static Vector3 Divide(Vector3 v, Vector3 s) =>
             new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 
-        public Transform parent { get => parentValue; set => SetParent(value); }
+        public Transform parent { get => parentValue; set => SetParent(value, true); }
         public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
@@ -72,7 +66,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 pos = position, scale = lossyScale;
@@ -87,7 +80,7 @@ namespace UnityEngine
                 localScaleValue = Divide(scale, ps);
             }
             if (gameObject.activeInHierarchy && !wasActive) Host.Activate(gameObject);
-            else if (wasActive && !gameObject.activeInHierarchy) Host.Deactivate(gameObject, false);
+            else if (wasActive && !gameObject.activeInHierarchy) Host.Deactivate(gameObject);
         }
 
         internal void SetParentQuiet(Transform newParent)
@@ -108,7 +101,6 @@ namespace UnityEngine
         }
 
         List<Transform> Siblings => parentValue != null ? parentValue.children : Host.RootTransforms();
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             List<Transform> list = Siblings;
