@@ -85,7 +85,7 @@ public class GameOverTests
         Assert.Equal("100", UI.PlayerDiaText.text);
         Assert.Equal("GET\n10% BONUS", UI.OnRewardAdText.text);
 
-        Run("call UIManager UIManager.WatchRewardAdsButtonClick", "wait 2");
+        Run("call UIManager UIManager.WatchRewardAdsButtonClick", "wait 2", "call UIManager UIManager.WatchRewardAdsButtonClick", "wait 2"); // paid once
         Assert.Equal(110, DataManager.Instance.Diamond);
         Assert.Equal("+10", UI.MyFeeText.text);
         Assert.Equal("110", UI.PlayerDiaText.text);

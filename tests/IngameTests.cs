@@ -252,6 +252,9 @@ public class IngameTests
         Assert.Contains("MissionWaveText: WAVE 1/3", Play.Show());
         Assert.Contains("ScoreText: 0", Play.Show());
         Assert.Contains("TutorialHintText:", Play.Show());
+        y = gm.CurrentBlock.transform.localPosition.y;
+        Play.Run("wait 1");
+        Assert.InRange(y - gm.CurrentBlock.transform.localPosition.y, 0f, gm.DropSpeed); // one drop moves the block: the old one was stopped
         for (int turn = 0; turn < 8; turn++) { Play.Clear(gm); Play.Tap(); Play.NextTurn(gm); } // blocks after a restart use the five colours only
         Assert.True(Play.Falling(gm));
 

@@ -117,6 +117,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void OnRestartClick()
     {
+        WatchRecoupAD = false;
         SetEnemyScore(0);
         Tutorial.SetActive(false);
         DragArea.SetActive(true);
@@ -183,6 +184,8 @@ public class UIManager : MonoBehaviour
     public void WatchRewardAdsButtonClick()
     {
         Util.DebugLog("Game Over Reward Ad click !");
+        if (WatchRecoupAD)
+            return;
 
         //보상형 광고 호출
         if (!ADxEvent.Instance.ShowRewaredVideo(GetRewardDiamond))

@@ -70,6 +70,8 @@ public class StateController : MonoBehaviour {
         TrackController.Instance.TrackCohort(1, worldNum + 1);
         DataManager.Instance.AddPlayCount();
 
+        if (dropDownCor != null)
+            StopCoroutine(dropDownCor);
         dropDownCor = null;
         IngameManager.Instance.Matchlogics.ClearMatchInfos();
         Timer.Instance.StartTimer();
