@@ -38,6 +38,14 @@ public class StoreTests
         Assert.Equal(new[] { true, true, true, true, false, false }, Store.ProfileGrid.Cast<Transform>().Select(t => t.gameObject.activeSelf));
         Assert.Equal("EQUIPED", Profile("FOX").EquipText.text);
 
+        Run("call BEAR CharacterGridItem.BuyClick"); // not bought yet: the buy popup, nothing equipped
+        Assert.Equal("BUY WITH 100 STARS?", UI.buyItemText.text);
+        Assert.Equal("EQUIPED", Profile("FOX").EquipText.text);
+        Run("call LobbyUIManager LobbyUIManager.PopupBuyOkClick");
+        Assert.False(UI.buyItemPopupObj.activeSelf);
+        Assert.Equal("100", UI.DiamondText.text);
+        Assert.Equal(1, PlayerPrefs.GetInt("OpenCharacter_BEAR"));
+
         Run("call BEAR CharacterGridItem.BuyClick");
         Assert.Equal("EQUIPED", Profile("BEAR").EquipText.text);
         Assert.Equal("", Profile("FOX").EquipText.text);
@@ -45,13 +53,11 @@ public class StoreTests
         Assert.Equal("BEAR", UI.TempProfileImg.sprite.name);
         Assert.Equal("BEAR", Store.PreviewImage.sprite.name);
 
-        Run("call LobbyManager LobbyManager.BuyPopupOpen OWL");
-        Assert.Equal("BUY WITH 200 STARS?", UI.buyItemText.text);
-        Run("call LobbyUIManager LobbyUIManager.PopupBuyOkClick");
-        Assert.False(UI.buyItemPopupObj.activeSelf);
-        Assert.Equal(0, DataManager.Instance.Diamond);
-        Assert.Equal("0", UI.DiamondText.text);
-        Assert.Equal(1, PlayerPrefs.GetInt("OpenCharacter_OWL"));
+        Run("call WOLF CharacterGridItem.BuyClick"); // 300 stars, 100 held: the no-star popup
+        Assert.True(UI.NoStarItemPopupObj.activeSelf && !UI.buyItemPopupObj.activeSelf);
+        Assert.Equal(100, DataManager.Instance.Diamond);
+        Assert.Equal(0, PlayerPrefs.GetInt("OpenCharacter_WOLF"));
+        Assert.Equal("BEAR", PlayerPrefs.GetString("CurrentCharacter"));
 
         Run("call Store StoreControl.CloseStore");
         Assert.True(UI.MainCam.gameObject.activeSelf && Active("LobbyPanel"));
@@ -147,7 +153,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void BuyTheme_SpendsStarsSavesOpenWorldAndUpdatesLobby()
+    public void BuyTheme_SpendsStarsOpensTheWorld_TooFewStarsShowTheNoStarPopup()
     {
         StartLobby("call LobbyUIManager LobbyUIManager.AddDiamond", "touch 500 500", "move 400 500", "release", "wait 1.5",
             "call LobbyUIManager LobbyUIManager.ShowBuyThemePopup true");
@@ -160,6 +166,18 @@ public class StoreTests
         Assert.Equal(1, PlayerPrefs.GetInt("OpenTheme"));
         Assert.True(LobbyManager.Instance.StageList.GetCurrStage().CanEnterNow());
         Assert.Equal("WORLD 2", UI.worldText.text);
+        Assert.True(UI.PlayButtonObj.transform.GetChild(0).gameObject.activeSelf);
+
+        Run("touch 500 500", "move 400 500", "release", "wait 1.5", "call LobbyUIManager LobbyUIManager.PopupBuyTheme"); // world 3: 200 stars
+        Assert.True(UI.NoStarPopupObj.activeSelf);
+        Assert.Equal(100, DataManager.Instance.Diamond);
+        Assert.Equal(1, PlayerPrefs.GetInt("OpenTheme"));
+
+        Run("touch 400 500", "move 500 500", "release", "wait 1.5", "call LobbyManager LobbyManager.ShowChapterList");
+        Assert.All(UI.ChapterListItems, c => Assert.True(c.PlayOn.activeSelf));
+        Run("call Chapter1 ChapterListItem.StartButtonClick", "wait 1");
+        Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, IngameManager.Instance.DataStage.StageNumber);
         Assert.Empty(Host.Errors);
     }
 }

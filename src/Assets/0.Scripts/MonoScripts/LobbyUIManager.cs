@@ -286,7 +286,7 @@ public class LobbyUIManager : MonoBehaviour
     private void StageConditionSet(StageGridItem stageItem)
     {
             int clearTheme = Util.LoadIntData(DataManager.Instance.KEY_CLEARTHEME);
-            bool allClear = stageItem.StageNumber * 4 <= clearTheme;
+            bool allClear = stageItem.StageNumber * 4 <= clearTheme || stageItem.CanEnterNow();
 
             if (stageItem.FreeMode)
             {
@@ -432,6 +432,11 @@ public class LobbyUIManager : MonoBehaviour
     void BuyTheme()
     {
         StageGridItem stageItem = LobbyManager.Instance.StageList.GetCurrStage();
+        if (!stageItem.CanBuy())
+        {
+            ShowNoStarPopup(true);
+            return;
+        }
         DataManager.Instance.UpdateDiamondData(-stageItem.openPrice, TrackController.INGAME_MONEY.PURCHASE_THEME);
         Util.SaveIntData(DataManager.Instance.KEY_OPENTHEME, stageItem.StageNumber);
         UpdateDiamond();
@@ -790,7 +795,7 @@ public class LobbyUIManager : MonoBehaviour
         for (int i = 0; i < ChapterListItems.Length; i++)
         {
             ChapterListItems[i].Init(i, _stage.StageNumber,
-             (_stage.StageNumber*4 + i <= clearTheme));
+             (_stage.StageNumber*4 + i <= clearTheme) || _stage.CanEnterNow());
         }
 
         ChapterList.SetActive(true);

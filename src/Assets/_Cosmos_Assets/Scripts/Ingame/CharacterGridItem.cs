@@ -66,6 +66,15 @@ public class CharacterGridItem : MonoBehaviour
     {
         if (FacebookController.IsLoggedIn)
             return;
+        if (info.Condition != CharacterItemInfo.BUY_CONDITION.NONE && !DataManager.Instance.HasOpenCharacterData(info.CharacterName))
+        {
+            if (CanBuyCharacter())
+                LobbyManager.Instance.BuyPopupOpen(this);
+            else if (info.Condition == CharacterItemInfo.BUY_CONDITION.DIAMOND)
+                LobbyManager.Instance.UImanager.ShowNoStarItemPopup(true);
+            if (!DataManager.Instance.HasOpenCharacterData(info.CharacterName))
+                return;
+        }
         DataManager.Instance.SetCurrentCharacter(info.CharacterName);
         DataManager.Instance.SetUserImg(info.CharacterSpr);
         LobbyManager.Instance.UImanager.TempProfileImg.sprite = DataManager.Instance.GetCurrentCharacterSpr();

@@ -113,7 +113,7 @@ public class LobbyManager : MonoBehaviour
         }
 
 
-        if (lockKey <= playableTheme)
+        if (lockKey <= playableTheme || curItem.CanEnterNow())
         {
             DataManager.Instance.SelectedChapterIndex = _index;
             HoldScreen = true;
@@ -141,7 +141,7 @@ public class LobbyManager : MonoBehaviour
         }
         else
         {
-            if ((curItem.StageNumber * 4) > Util.LoadIntData(DataManager.Instance.KEY_CLEARTHEME))
+            if ((curItem.StageNumber * 4) > Util.LoadIntData(DataManager.Instance.KEY_CLEARTHEME) && !curItem.CanEnterNow())
             {
                 UImanager.ShowPassThemePopup(true, 0);
                 return;
