@@ -30,7 +30,7 @@ namespace Example
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
             }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException)
             {
                 Console.WriteLine("bad command: " + line);
             }
@@ -39,12 +39,12 @@ namespace Example
 
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        // What a button's On Click does: a method of a component on a named object, with at most one argument.
+        // What a button's On Click does: a method of a component (or of the object itself) on a named object, with at most one argument.
         public static void Call(string objectName, string target, string arg)
         {
             GameObject go = Kit.Find(objectName);
             string[] parts = target.Split('.');
-            Component comp = go?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0]);
+            object comp = parts[0] == "GameObject" ? go : go?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0]);
             MethodInfo method = comp?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == (arg == null ? 0 : 1));
             if (method == null) { Console.WriteLine("no such target: " + objectName + " " + target); return; }

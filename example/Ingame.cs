@@ -66,7 +66,6 @@ namespace Example
 
             var touch = Kit.Add<DragAndClick>(r, "DragAndClick");
             touch.TouchCamera = cam.CurrCam;
-            Kit.Wire(Kit.Add<CharacterControl>(r, "CharacterControl"));
 
             gm.transform.SetAsLastSibling();
             gm.gameObject.SetActive(true);
