@@ -89,7 +89,8 @@ namespace Example
             ui.BuyThemePopupObj = Popup(uiT, "BuyThemePopup", out ui.buyThemeText);
             ui.PassThemePopupObj = Popup(uiT, "PassThemePopup", out ui.passThemeText);
             ui.buyItemPopupObj = Popup(uiT, "BuyItemPopup", out ui.buyItemText);
-            ui.NoStarItemPopupObj = Popup(uiT, "NoStarItemPopup", out _);
+            ui.NoStarItemPopupObj = Popup(uiT, "NoStarItemPopup", out Text noStarItem);
+            noStarItem.text = "NOT ENOUGH STARS";
             ui.NoStarPopupObj = Popup(uiT, "NoStarPopup", out Text noStar);
             noStar.text = "NOT ENOUGH STARS";
             ui.QuitPopupObj = Popup(uiT, "QuitPopup", out Text quit);
