@@ -60,6 +60,7 @@ namespace Example
         {
             if (type.IsEnum) return Enum.Parse(type, arg, true);
             if (type == typeof(string)) return arg;
+            if (type == typeof(GameObject)) return Kit.Find(arg); // a scene object, by name
             if (typeof(Component).IsAssignableFrom(type)) return Kit.Find(arg)?.GetComponent(type); // an object's component, by object name
             return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
         }

@@ -74,6 +74,11 @@ public class LobbyTests
         Assert.Equal("FREE MODE", UI.worldText.text);
         Assert.Equal(4, PlayerPrefs.GetInt("FocusStage"));
         Assert.Empty(Host.Errors);
+
+        StageGrid grid = new GameObject("MovedStages").AddComponent<StageGrid>(); // a grid away from the origin lays out the same
+        grid.transform.position = new Vector3(50, 0, 0);
+        grid.Initialize(DataManager.Instance.Stages, 0);
+        Assert.Equal(new Vector3(-grid.Space, 0, 0), grid.transform.GetChild(0).localPosition);
     }
 
     [Fact]

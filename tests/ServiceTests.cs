@@ -134,6 +134,28 @@ public class ServiceTests
         Assert.Contains("score 1234 reported to 'ZooTglvb12_Rcvl45_ID56Zglh34'", printed);
         Assert.Contains("1. g-player-0001 1,234", printed);
         Assert.Equal(1234, best);
+
+        var late = new LateScores(); // the server's scores come later: the callbacks wait for them and run once
+        Social.Active = late;
+        int calls = 0;
+        IOSLeaderboard.GetBestScore(score => { best = score; calls++; }, null);
+        Assert.Equal(0, calls);
+        late.Deliver();
+        Assert.Equal(1, calls);
+        Assert.Equal(1234, best);
+    }
+
+    // The signed-in platform, except that loaded scores arrive only when Deliver runs, as a server's would.
+    class LateScores : UnityEngine.SocialPlatforms.ISocialPlatform
+    {
+        readonly UnityEngine.SocialPlatforms.ISocialPlatform inner = Social.Active;
+        public Action Deliver;
+        public UnityEngine.SocialPlatforms.ILocalUser localUser => inner.localUser;
+        public void ReportScore(long score, string board, Action<bool> callback) => inner.ReportScore(score, board, callback);
+        public void LoadScores(string board, Action<UnityEngine.SocialPlatforms.IScore[]> callback) => Deliver = () => inner.LoadScores(board, callback);
+        public void LoadAchievements(Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) => inner.LoadAchievements(callback);
+        public void ShowLeaderboardUI() => inner.ShowLeaderboardUI();
+        public void ShowAchievementsUI() => inner.ShowAchievementsUI();
     }
 
     [Fact]

@@ -110,9 +110,9 @@ public class SlotEffect : MonoBehaviour
 
         yield return new WaitForSeconds(lastSlow);
 
-        GridTrans.GetChild(nearidx + 1).localPosition = new Vector3(0, YSize, 0);
+        GridTrans.GetChild((nearidx + 1) % GridTrans.childCount).localPosition = new Vector3(0, YSize, 0);
         GridTrans.GetChild(nearidx).localPosition = Vector3.zero;
-        GridTrans.GetChild(nearidx - 1).localPosition = new Vector3(0, -YSize, 0);
+        GridTrans.GetChild((nearidx - 1 + GridTrans.childCount) % GridTrans.childCount).localPosition = new Vector3(0, -YSize, 0);
     }
 
     int GetNearChild()

@@ -98,7 +98,7 @@ public class TapjoyEvent : MonoBehaviour
         if (!IsConnected("Placement " + name))
             return;
 
-        if(!placementDic.ContainsKey(name))
+        if(placementDic == null || !placementDic.ContainsKey(name))
         {
             Debug.Log("Placement Name is not Match");
             return;

@@ -102,18 +102,18 @@ public class IOSLeaderboard : MonoBehaviour
                     }
                 }
             }
+            if (!checkFinished)
+            {
+                if (scoreCallback != null)
+                {
+                    scoreCallback(Util.LoadIntData("DiaInfo"));
+                }
+                if (uiCallback != null)
+                {
+                    uiCallback();
+                }
+            }
         });
-        if (!checkFinished)
-        {
-            if (scoreCallback != null)
-            {
-                scoreCallback(Util.LoadIntData("DiaInfo"));
-            }
-            if (uiCallback != null)
-            {
-                uiCallback();
-            }
-        }
     }
 
     static void AuthenticateCheck(bool success)

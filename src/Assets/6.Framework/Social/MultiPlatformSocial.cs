@@ -101,6 +101,12 @@ namespace Pritavel.SocialUtility
         {
 #if UNITY_ANDROID
             GooglePlayGames.PlayGamesPlatform.Instance.ReportProgress(achievementID, progressPercent, callback);
+#elif UNITY_IOS
+            Social.ReportProgress(achievementID, progressPercent, (success) =>
+            {
+                if (callback != null)
+                    callback(success);
+            });
 #endif
         }
 
@@ -206,6 +212,8 @@ namespace Pritavel.SocialUtility
         {
 #if UNITY_ANDROID
             GooglePlayGames.PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID);
+#elif UNITY_IOS
+            UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.ShowLeaderboardUI(leaderboardID, TimeScope.AllTime);
 #endif
         }
     }

@@ -170,8 +170,10 @@ public class StageGridItem : MonoBehaviour
                 CurrentCondtionNum = DataManager.Instance.Diamond;
                 break;
 			case OPEN_CONDITION.LOCK_ALWAYS:
-			default:
                 IsOpen = false;
+                CurrentCondtionNum = 0;
+                break;
+			default:
                 CurrentCondtionNum = 0;
                 break;
         }

@@ -111,14 +111,13 @@ public class StoreControl : MonoBehaviour
         if (FacebookController.IsLoggedIn)
         {
             PreviewImage.sprite = DataManager.Instance.UserSpr;
+            PreviewName.text = string.Empty;
         }
         else
         {
             PreviewName.text = info.Name;
             PreviewImage.sprite = info.CharacterSpr.sprite;
         }
-
-        PreviewName.text = string.Empty;
     }
 
 	public void RestoreFinished(bool success)

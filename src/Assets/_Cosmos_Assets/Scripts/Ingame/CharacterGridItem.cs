@@ -43,7 +43,7 @@ public class CharacterGridItem : MonoBehaviour
 
         EquipText.text = "EQUIPED";
         EquipText.gameObject.SetActive(true);
-        BG.color = new Color(66.0f / 255.0f, 103.0f / 255.0f, 178.0f / 255.0f);
+        BG.color = Color.white;
 
     }
 

@@ -47,7 +47,7 @@ public class StageGrid : MonoBehaviour
             GridItem[i].Initialize(LobbyManager.Instance.StageChanged, focusIndex);
         }
 
-        GridItem[GridItem.Count - 1].transform.position = new Vector3(-Space, 0, 0);
+        GridItem[GridItem.Count - 1].transform.localPosition = new Vector3(-Space, 0, 0);
         leftObj = GridItem[GridItem.Count - 1].gameObject;
         leftObj.transform.SetAsFirstSibling();
 
