@@ -126,6 +126,14 @@ public class GameOverTests
         Assert.False(offered); // second time past the limit: straight to game over
         Assert.Equal(STATE.GAME_OVER, State);
         Assert.Empty(Host.Errors);
+
+        Play();
+        TopOut();
+        Pritavel.ADxEvent.ADxEvent.NoFill = true; // no ad ready: the game still ends
+        Run("call UIManager UIManager.WatchResurrectionAdsButtonClick");
+        Assert.False(Game.adResurrection);
+        Until(() => UI.ResultText.gameObject.activeInHierarchy, 4f);
+        Assert.Equal(STATE.GAME_OVER, State);
     }
 
     [Fact]

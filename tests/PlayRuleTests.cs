@@ -18,7 +18,7 @@ public class PlayRuleTests
 
         Dictionary<COLOR, List<MatchBlock>> matches = gm.Matchlogics.CheckMatchBlock();
 
-        Assert.Equal(new[] { 0, 10, 11 }, matches[COLOR.RED].Select(m => m.X).OrderBy(x => x));
+        Assert.Equal(new[] { 0, 10, 11 }, matches[COLOR.RED].Select(m => m.X)); // sorted by column
         Assert.Empty(matches[COLOR.BLUE]);
         Assert.Empty(matches[COLOR.STONE]);
         Assert.Equal(3, gm.Matchlogics.GetTotalDestroyCount());
@@ -117,6 +117,21 @@ public class PlayRuleTests
         gm.ScoreCtrl.AddScore(ScoreControl.TYPE.NONE, 15);
         for (int i = 0; i < 6; i++) gm.missionCtrl.FreeModeAttackCheck();
         Assert.Contains(AttackAction.TYPE.PUSH_UP_ONE, gm.AtkCtrl.AttackInfoList.Select(a => a.Type));
+
+        gm.BlowFx.ActivateLineBlow(3); // a pushed-up line's effects stand at its row
+        Transform fx = gm.BlowFx.transform;
+        Assert.Equal(new[] { 3f, 3f }, Enumerable.Range(0, fx.childCount).Select(fx.GetChild).Where(c => c.name.StartsWith("LineBlow")).Select(c => c.localPosition.y));
+    }
+
+    [Fact]
+    public void EachNewScoreTextPushesEveryOlderOneAStepHigher()
+    {
+        UIManager ui = Play.Enter(0, 0).UImanager;
+        for (int i = 0; i < 3; i++) { ui.ScoreAddEffect(ScoreControl.TYPE.NO_COMBO, 3, 0, Color.white); Host.RunFrames(6); }
+        List<float> ys = Enumerable.Range(0, ui.ComboTrans.childCount).Select(ui.ComboTrans.GetChild).Select(c => c.localPosition.y).ToList();
+        float step = ui.ComboScoreObj.GetComponent<ComboScoreText>().PushUpvalue;
+        Assert.Equal(3, ys.Count);
+        Assert.True(ys[0] - ys[1] >= step && ys[1] - ys[2] >= step, string.Join(", ", ys));
     }
 
     [Fact]

@@ -234,6 +234,7 @@ public class UIManager : MonoBehaviour
         {
             Util.DebugLog("Game Over Resurrection Ad Failed..");
             ADxEvent.Instance.LoadRewarededVideo();
+            IngameManager.Instance.StateCtrl.StateChange(StateController.STATE.GAME_OVER_EFFECT);
         }
     }
     void GetRewardResurrection(string str)
@@ -246,6 +247,7 @@ public class UIManager : MonoBehaviour
         else
         {
             Util.DebugLog("Game Over Resurrection Ad failed..");
+            IngameManager.Instance.StateCtrl.StateChange(StateController.STATE.GAME_OVER_EFFECT);
         }
     }
 
@@ -741,6 +743,7 @@ public class UIManager : MonoBehaviour
         if(null != myHPLowCor)
         {
             StopCoroutine(myHPLowCor);
+            myHPLowCor = null;
             MyHealthWarning.color = healthWarningOriginColor;
         }
     }
@@ -779,7 +782,6 @@ public class UIManager : MonoBehaviour
     private IEnumerator ShakeProfile(GameObject obj, Vector3 origin)
     {
         if (null != myLowHPShakeCor) StopCoroutine(myLowHPShakeCor);
-        origin = obj.transform.localPosition;
         Vector3 shakePos = origin;
 
         float time = 0.6f;

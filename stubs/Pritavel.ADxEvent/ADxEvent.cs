@@ -1,5 +1,6 @@
 // Stand-in for Pritavel's ad service (Pritavel.ADxEvent): banner, interstitial and rewarded video ads; a shown ad
-// plays at once and calls back with an empty string (watched to the end); the banner keeps its shown state.
+// plays at once and calls back with an empty string (watched to the end), unless a test has set NoFill (no ad ready:
+// the show fails and nothing calls back); the banner keeps its shown state.
 using System;
 
 namespace Pritavel.ADxEvent
@@ -10,6 +11,7 @@ namespace Pritavel.ADxEvent
         public static ADxEvent Instance => instance ??= new ADxEvent();
 
         public bool BannerShown { get; private set; }
+        public static bool NoFill { get; set; }
 
         public void LoadBanner() => Console.WriteLine("[ADxEvent] banner loaded");
         public void LoadInterstitial() => Console.WriteLine("[ADxEvent] interstitial loaded");
@@ -26,11 +28,12 @@ namespace Pritavel.ADxEvent
 
         static bool Show(string kind, Action<string> callback)
         {
+            if (NoFill) { Console.WriteLine($"[ADxEvent] no {kind} ready"); return false; }
             Console.WriteLine($"[ADxEvent] {kind} shown and watched");
             callback?.Invoke(string.Empty);
             return true;
         }
 
-        internal static void Reset() => instance = null;
+        internal static void Reset() { instance = null; NoFill = false; }
     }
 }

@@ -167,6 +167,8 @@ public class ComboScoreText : MonoBehaviour
     {
         //코루틴
         StartCoroutine(MoveUpText());
+        StartCoroutine(FadeOutText());
+        StartCoroutine(FadeOutTextOutline());
 
         //time
         yield return new WaitForSeconds(ShowTextTime);
@@ -187,6 +189,7 @@ public class ComboScoreText : MonoBehaviour
         float moveVal = MoveUpSpeed / ShowTextTime;
         Vector3 pos = transform.localPosition;
         float strY = pos.y;
+        float pushedValue = 0f;
         //moveVal
         while (tick <= ShowTextTime)
         {
@@ -195,10 +198,11 @@ public class ComboScoreText : MonoBehaviour
             {
                 if (tick < ShowTextTime * 0.5f)
                 {
-                    strY += pushValue;
+                    strY += pushValue - pushedValue;
+                    pushedValue = pushValue;
                 }
                 nowPushUp = false;
-                pushed = true;
+                pushed = tick >= ShowTextTime * 0.5f;
             } 
             #endregion
             pos.y = strY + moveVal * tick;

@@ -183,7 +183,7 @@ public class AfterDrop : MonoBehaviour
 
         int xRight = (x + right + width) % width;
 
-        while (xRight != x)
+        while (xRight != x && xLeft != x)
         {
             if (field[xRight, y].IsEmpty)
             {

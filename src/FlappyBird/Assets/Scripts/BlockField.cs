@@ -106,7 +106,7 @@ public class BlockField
         setPos.y = Y;
         SingleBlock.transform.position = setPos;
         Vector3 setEulerAngle = singleBlock.transform.eulerAngles - IngameManager.Instance.FloorTrans.eulerAngles;
-        SingleBlock.name = "[" + IngameManager.Instance.BlockDropTotalCount + "] [" + X.ToString() + ", " + Y.ToString() + "] " + BlockColor.ToString();
+        SingleBlock.name = "[" + IngameManager.Instance.BlockDropTotalCount + "] [" + X.ToString() + ", " + Y.ToString() + "] " + dropBlock.BlockColor.ToString();
         SingleBlock.transform.eulerAngles = setEulerAngle;
         BlockColor = dropBlock.BlockColor;
         IsEmpty = false;

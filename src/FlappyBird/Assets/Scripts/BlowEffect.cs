@@ -10,7 +10,7 @@ public class BlowEffect : MonoBehaviour
 
     public void ActivateLineBlow(int y)
     {
-        StartCoroutine(Show(false, 0));
+        StartCoroutine(Show(false, y));
     }
 
     public void ActivateAllBlow(float t)

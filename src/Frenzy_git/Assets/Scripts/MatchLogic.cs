@@ -146,7 +146,7 @@ public class MatchLogic : MonoBehaviour
         {
             pair.Value.Sort( ( a , b ) =>
             {
-                int result = 1;
+                int result = a.X < b.X ? -1 : 1;
 
                 if( a.X == b.X )
                 {
@@ -247,7 +247,7 @@ public class MatchLogic : MonoBehaviour
                 else if (blowReserveList.Count <= list.Count)
                 {
                     matchDic[blowReserveList[0].Color].AddRange(blowReserveList);
-                    totalDestroyBlockCount += list.Count;
+                    totalDestroyBlockCount += blowReserveList.Count;
 
                     blowReserveList.Clear();
                     blowReserveList.AddRange(list);
@@ -547,7 +547,10 @@ public class MatchLogic : MonoBehaviour
 
             for( ; changeCnt > 0; --changeCnt )
             {
-                rand = Random.Range( 0 , blocks.Count );
+                do
+                {
+                    rand = Random.Range( 0 , blocks.Count );
+                } while( IsAlreadyInlineDestroyBlockList( blocks[ rand ].X , blocks[ rand ].Y , result ) );
                 result.Add( new MatchBlock( blocks[ rand ].X , blocks[ rand ].Y , blocks[ rand ].Color ) );
 
             }

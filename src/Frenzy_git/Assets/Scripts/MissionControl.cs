@@ -102,11 +102,11 @@ public class MissionControl : MonoBehaviour
         int targetPer = Random.Range(1, 100 + 1);
         int targetCombo = 2;
 
-        if (targetPer < curTheme.comboPercent4)
+        if (targetPer <= curTheme.comboPercent4)
         {
             targetCombo = 4;
         }
-        else if (targetPer < curTheme.comboPercent3 + curTheme.comboPercent4)
+        else if (targetPer <= curTheme.comboPercent3 + curTheme.comboPercent4)
         {
             targetCombo = 3;
         }
@@ -125,7 +125,7 @@ public class MissionControl : MonoBehaviour
 
         int randColor = Random.Range(0, 5);
         Block.COLOR color = (Block.COLOR)randColor;
-        int randomCount = Random.Range(curTheme.destMissionMin, curTheme.destMissionMax);
+        int randomCount = Random.Range(curTheme.destMissionMin, curTheme.destMissionMax + 1);
         result.SetMission(color, randomCount, 0, Mission.MISSION_TYPE.COLOR_DEST, curTheme.blockIcon[randColor]);
         return result;
     }

@@ -271,6 +271,7 @@ public class IngameManager : MonoBehaviour
 		UImanager.InitMyInfo(DataManager.Instance.UserID, DataManager.Instance.UserSpr);
 		UImanager.TurnOffTutorial();
 		DropSpeed = missionCtrl.GetBaseSpeed();
+		freeSpeedUpCnt = 0;
 		ShowTutorialCheck();
 		//-----------------------------이 위에서 초기화 후 스테이트 시작.
 		StateCtrl.StateStart(DataStage.StageNumber);
@@ -928,11 +929,11 @@ public class IngameManager : MonoBehaviour
 				SceneManager.LoadScene(1);
 				return;
 			}
-			SceneManager.LoadScene(1);
 			if (ADxEvent.Instance.ShowInterstitial(AdShowCallback) == false)
             {
                 Util.DebugLog("Interstital ads failed..");
                 ADxEvent.Instance.LoadInterstitial();
+                SceneManager.LoadScene(1);
             } 
 		}
 		else

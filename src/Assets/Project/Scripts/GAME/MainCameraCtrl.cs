@@ -126,7 +126,7 @@ public class MainCameraCtrl : MonoBehaviour {
             {
                 if( !field[i,j].IsEmpty )
                 {
-                    return STEP.TOP;
+                    return STEP.MIDIUM;
                 }
             }
         }
