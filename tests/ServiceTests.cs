@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Example;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using Xunit;
 
 // Issue 8: jobs 20-23 (tracking, timers, the iOS leaderboard, the ingame characters) through the components as their
@@ -146,14 +147,14 @@ public class ServiceTests
     }
 
     // The signed-in platform, except that loaded scores arrive only when Deliver runs, as a server's would.
-    class LateScores : UnityEngine.SocialPlatforms.ISocialPlatform
+    class LateScores : ISocialPlatform
     {
-        readonly UnityEngine.SocialPlatforms.ISocialPlatform inner = Social.Active;
+        readonly ISocialPlatform inner = Social.Active;
         public Action Deliver;
-        public UnityEngine.SocialPlatforms.ILocalUser localUser => inner.localUser;
+        public ILocalUser localUser => inner.localUser;
         public void ReportScore(long score, string board, Action<bool> callback) => inner.ReportScore(score, board, callback);
-        public void LoadScores(string board, Action<UnityEngine.SocialPlatforms.IScore[]> callback) => Deliver = () => inner.LoadScores(board, callback);
-        public void LoadAchievements(Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) => inner.LoadAchievements(callback);
+        public void LoadScores(string board, Action<IScore[]> callback) => Deliver = () => inner.LoadScores(board, callback);
+        public void LoadAchievements(Action<IAchievement[]> callback) => inner.LoadAchievements(callback);
         public void ShowLeaderboardUI() => inner.ShowLeaderboardUI();
         public void ShowAchievementsUI() => inner.ShowAchievementsUI();
     }
