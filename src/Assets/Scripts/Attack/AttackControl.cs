@@ -225,7 +225,7 @@ public class AttackControl : MonoBehaviour
 
     public int GetPushUpValue()
     {
-        int num = 0;
+        int pushUpValue = 0;
 
         List<AttackAction> attacks = AttackInfoList;
 
@@ -235,27 +235,27 @@ public class AttackControl : MonoBehaviour
             {
                 if(attacks[i].Type == AttackAction.TYPE.PUSH_UP_ONE)
                 {
-                    num = 1;
+                    pushUpValue = 1;
                     break;
                 }
                 else if(attacks[i].Type == AttackAction.TYPE.PUSH_UP_TWO || attacks[i].Type == AttackAction.TYPE.PUSH_UP_TWO_ONLY)
                 {
-                    num = 2;
+                    pushUpValue = 2;
                     break;
                 }
                 else if(attacks[i].Type == AttackAction.TYPE.PUSH_UP_THREE)
                 {
-                    num = 3;
+                    pushUpValue = 3;
                     break;
                 }
                 else if (attacks[i].Type == AttackAction.TYPE.PUSH_UP_FOUR)
                 {
-                    num = 4;
+                    pushUpValue = 4;
                     break;
                 }
             }
         }
 
-        return num;
+        return pushUpValue;
     }
 }

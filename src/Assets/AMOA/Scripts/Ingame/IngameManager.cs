@@ -295,9 +295,9 @@ public class IngameManager : MonoBehaviour
 
         if (DataStage.FreeMode)
         {
-            int i_world_highscore = Util.LoadIntData(DataManager.Instance.KEY_WORLD_SCORE[DataStage.StageNumber]);
-            i_world_highscore += ScoreCtrl.Score * 10;
-            Util.SaveIntData(DataManager.Instance.KEY_WORLD_SCORE[DataStage.StageNumber], i_world_highscore);
+            int worldScore = Util.LoadIntData(DataManager.Instance.KEY_WORLD_SCORE[DataStage.StageNumber]);
+            worldScore += ScoreCtrl.Score * 10;
+            Util.SaveIntData(DataManager.Instance.KEY_WORLD_SCORE[DataStage.StageNumber], worldScore);
         }
 	}
 	// 게임 시작 버튼 누를 시 진행
@@ -321,7 +321,7 @@ public class IngameManager : MonoBehaviour
 
             for (int i = 0; i < highPanelCount; i++)
             {
-                highPanel[i] = Instantiate(HighLightObject, DropBlockTrans) as GameObject;
+                highPanel[i] = Instantiate(HighLightObject, DropBlockTrans);
             }
         }
 
@@ -368,12 +368,12 @@ public class IngameManager : MonoBehaviour
         int y;  //현재 열의 타겟위치 y좌표
 
         //열 추가 성립 여부
-        bool isClear = false;
+        bool alreadyListed = false;
 
         //중복 체크
         for (int i = 1; i < CurrentBlock.BlockFieldInfo.Count; i++)
         {
-            isClear = false;
+            alreadyListed = false;
             //넣을 블럭의 열 X값
             x = CurrentBlock.BlockFieldInfo[i].X;
 
@@ -383,12 +383,12 @@ public class IngameManager : MonoBehaviour
                 //만약 같다면 break
                 if (targetList[j].X == x)
                 {
-                    isClear = true;
+                    alreadyListed = true;
                     break;
                 }
             }
             //열이 같지 않다면 리스트에 추가
-            if (isClear == false)
+            if (!alreadyListed)
             {
                 targetList.Add(CurrentBlock.BlockFieldInfo[i]);
             }
@@ -431,11 +431,9 @@ public class IngameManager : MonoBehaviour
 
     private void InitBlockColor()
     {
-        {
-            ColorThree = new List<Block.COLOR>();
-            ColorFour = new List<Block.COLOR>();
-            ColorFive = new List<Block.COLOR>();
-        }
+        ColorThree = new List<Block.COLOR>();
+        ColorFour = new List<Block.COLOR>();
+        ColorFive = new List<Block.COLOR>();
 
         ColorThree.Add(Block.COLOR.RED);
         ColorThree.Add(Block.COLOR.YELLOW);
@@ -504,10 +502,10 @@ public class IngameManager : MonoBehaviour
         //이미 만들어있는 블럭 바닥 파괴
         if (CurrentFloor != null)
         {
-            Destroy(CurrentFloor.gameObject);
+            Destroy(CurrentFloor);
         }
         //새로운 블럭 바닥 생성
-        CurrentFloor = Instantiate(ObjectStage.gameObject, FloorTrans) as GameObject;
+        CurrentFloor = Instantiate(ObjectStage.gameObject, FloorTrans);
         FloorTrans.localEulerAngles = Vector3.zero;
 
         //바닥 위치 조정
@@ -518,16 +516,16 @@ public class IngameManager : MonoBehaviour
 	public void CreateBlock()
 	{	//처음 생성할 때를 제외하고 CurrentBlock에
 		//Next에 있는 블록 복사 (색상 변형 블럭 or 돌 블럭)
-		GameObject nextBlock = null;
+		GameObject blockObject = null;
 
 		if (NextBlock != null)
 		{
 			if (CurrentBlock != null)
 				Destroy(CurrentBlock.gameObject);
 
-			nextBlock = Instantiate(ObjectStage.Cube.gameObject, DropBlockTrans) as GameObject;
+			blockObject = Instantiate(ObjectStage.Cube.gameObject, DropBlockTrans);
 
-			CurrentBlock = nextBlock.GetComponent<Block>();
+			CurrentBlock = blockObject.GetComponent<Block>();
 			if (!AtkCtrl.NowAttackBlockDrop())
 			{
 				CurrentBlock.CloneNextBlock(NextBlock);
@@ -542,9 +540,9 @@ public class IngameManager : MonoBehaviour
 			// 다음 블럭 생성
 			if (!AtkCtrl.NextTurnAttackBlockDrop())
 			{
-				nextBlock = Instantiate(ObjectStage.Cube.gameObject, NextBlockTrans) as GameObject;
+				blockObject = Instantiate(ObjectStage.Cube.gameObject, NextBlockTrans);
 
-				NextBlock = nextBlock.GetComponent<Block>();
+				NextBlock = blockObject.GetComponent<Block>();
 				NextBlock.Create(missionCtrl.onStoneMission);
 				NextBlock.SetNextBlockCameraPos();
 			}
@@ -554,9 +552,9 @@ public class IngameManager : MonoBehaviour
 		{	// 다음 블럭 생성
 			if (!AtkCtrl.NextTurnAttackBlockDrop())
 			{
-				nextBlock = Instantiate(ObjectStage.Cube.gameObject, NextBlockTrans) as GameObject;
+				blockObject = Instantiate(ObjectStage.Cube.gameObject, NextBlockTrans);
 
-				NextBlock = nextBlock.GetComponent<Block>();
+				NextBlock = blockObject.GetComponent<Block>();
 				NextBlock.Create(missionCtrl.onStoneMission, true);
 				NextBlock.SetNextBlockCameraPos();
 			}
@@ -570,9 +568,9 @@ public class IngameManager : MonoBehaviour
 
 			if (CurrentBlock == null)
 			{
-				nextBlock = Instantiate(ObjectStage.Cube.gameObject, DropBlockTrans) as GameObject;
+				blockObject = Instantiate(ObjectStage.Cube.gameObject, DropBlockTrans);
 
-				CurrentBlock = nextBlock.GetComponent<Block>();
+				CurrentBlock = blockObject.GetComponent<Block>();
 				CurrentBlock.Create();
 			}
 		}
@@ -626,17 +624,17 @@ public class IngameManager : MonoBehaviour
 	{
 
 		int iter = 0;
-		int randomint = 0;
+		int randomIndex = 0;
 		Block.COLOR temp;
 		List<Block.COLOR> list = GetCurrentColorList();
 		for (; iter < 10; iter++)
 		{
-			randomint = Random.Range(0, list.Count);
+			randomIndex = Random.Range(0, list.Count);
 
 			//기존 색상의 첫번째 값과 무작위 값을 교체 후
 			temp = list[0];
-			list[0] = list[randomint];
-			list[randomint] = temp;
+			list[0] = list[randomIndex];
+			list[randomIndex] = temp;
 		}
         return list;
 	}
@@ -707,9 +705,7 @@ public class IngameManager : MonoBehaviour
 
 	public bool IsLimitOverGameOver()
 	{
-		int TopBlockY = GetTopBlockY();
-
-		if (TopBlockY >= LimitHeight)
+		if (GetTopBlockY() >= LimitHeight)
 		{
 			return true;
 		}
@@ -795,7 +791,7 @@ public class IngameManager : MonoBehaviour
 		Field[x, y].BlockColor = col;
 
 		//변경된 블록 생성
-		Field[x, y].SingleBlock = Instantiate(CurrentBlock.BlockObj[(int)col], BlockTrans) as GameObject;
+		Field[x, y].SingleBlock = Instantiate(CurrentBlock.BlockObj[(int)col], BlockTrans);
 		Field[x, y].SingleBlock.transform.position = currentPosition;
 		Field[x, y].SingleBlock.transform.eulerAngles = currentEulerAngle;
 		Cube tempCube = Field[x, y].SingleBlock.GetComponent<Cube>();
@@ -972,9 +968,9 @@ public class IngameManager : MonoBehaviour
         //4차원 - 1-1 클리어	1
         int iClearTheme = Util.LoadIntData(DataManager.Instance.KEY_CLEARTHEME);
 
-		int nextTheme = DataStage.StageNumber * 4 + ChapterNum;
+		int themeIndex = DataStage.StageNumber * 4 + ChapterNum;
 
-		if (iClearTheme < nextTheme + 1)
+		if (iClearTheme < themeIndex + 1)
 		{
 			iClearTheme += 1;
 			Util.SaveIntData(DataManager.Instance.KEY_CLEARTHEME, iClearTheme);
@@ -993,11 +989,11 @@ public class IngameManager : MonoBehaviour
 
     void SaveWorldScore(int _world, int _score)
     {
-        int i_world_highscore = Util.LoadIntData(DataManager.Instance.KEY_WORLD_SCORE[_world]);
-        i_world_highscore += _score;
-        Util.SaveIntData(DataManager.Instance.KEY_WORLD_SCORE[_world], i_world_highscore);
+        int worldScore = Util.LoadIntData(DataManager.Instance.KEY_WORLD_SCORE[_world]);
+        worldScore += _score;
+        Util.SaveIntData(DataManager.Instance.KEY_WORLD_SCORE[_world], worldScore);
 
-        MultiPlatformSocial.Instance.ReportLeaderboardScore(DataManager.Instance.GetLeaderBoardId(_world), i_world_highscore, null);
+        MultiPlatformSocial.Instance.ReportLeaderboardScore(DataManager.Instance.GetLeaderBoardId(_world), worldScore, null);
     }
 
 	public bool IsThemeClear()

@@ -127,7 +127,7 @@ public class StateController : MonoBehaviour {
                 stateCor = ScoreUpdate();
                 break;
             case STATE.GAME_OVER_CONTINUE:
-                stateCor = GameOverContirnue();
+                stateCor = GameOverContinue();
                 break;
             case STATE.GAME_OVER:
                 stateCor = GameOver();
@@ -535,7 +535,6 @@ public class StateController : MonoBehaviour {
         }
 
         afterScore = IngameManager.Instance.ScoreCtrl.Score;
-        int scoreVal = afterScore - beforeScore;
         beforeScore = afterScore;
 
         if (doAttack) {
@@ -609,7 +608,7 @@ public class StateController : MonoBehaviour {
         StateChange();
     }
 
-    IEnumerator GameOverContirnue() {
+    IEnumerator GameOverContinue() {
 
         InputDisable = true;
 
@@ -678,7 +677,6 @@ public class StateController : MonoBehaviour {
             speed = IngameManager.Instance.DropSpeed;
 
         float dropVal = dropRange / speed;
-        var rotateDropSpeed = Mathf.Max(2f, IngameManager.Instance.DropSpeed * 0.5f);
 
         Vector3 position = IngameManager.Instance.CurrentBlock.gameObject.transform.localPosition;
         Vector3 showPos = position;
