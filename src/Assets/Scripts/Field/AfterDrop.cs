@@ -108,7 +108,7 @@ public class AfterDrop : MonoBehaviour
         int y;
         int localBottom;
         int bottom = 0;
-        int length = 0;
+        int index = 0;
 
         for (int i = 0; i < blocks.Count; ++i)
         {
@@ -124,15 +124,15 @@ public class AfterDrop : MonoBehaviour
 
         for (int i = 0; i < blocks.Count; ++i)
         {
-            length = 0;
+            index = 0;
             isEquality = false;
             x = blocks[i].X;
             y = blocks[i].Y;
 
 
-            for (; length < dropEffectBlockField.Count; length++)
+            for (; index < dropEffectBlockField.Count; index++)
             {
-                if (x == dropEffectBlockField[length].X && y == dropEffectBlockField[length].Y)
+                if (x == dropEffectBlockField[index].X && y == dropEffectBlockField[index].Y)
                 {
                     isEquality = true;
                     break;
@@ -165,7 +165,7 @@ public class AfterDrop : MonoBehaviour
         int right = 1; // right count
         int loc;
         int xLeft = (x - left + width) % width;
-        bool isContinue = false;
+        bool allHovering = false;
 
         while (xLeft != x)
         {
@@ -197,19 +197,19 @@ public class AfterDrop : MonoBehaviour
             }
         }
 
-        isContinue = true;
+        allHovering = true;
 
         foreach (var block in blocks)
         {
             loc = block.Y - 1;
             if (field[block.X, loc].IsEmpty == false)
             {
-                isContinue = false;
+                allHovering = false;
                 break;
             }
         }
 
-        if (isContinue)
+        if (allHovering)
         {
             return blocks;
         }
@@ -316,21 +316,21 @@ public class AfterDrop : MonoBehaviour
     {
         list.Sort((MatchDrop a, MatchDrop b) =>
         {
-            int num = 1;
+            int order = 1;
 
             if (a.X == b.X)
             {
                 if (a.Y < b.Y)
                 {
-                    num = -1;
+                    order = -1;
                 }
                 else if (a.Y == b.Y)
                 {
-                    num = 0;
+                    order = 0;
                 }
             }
 
-            return num;
+            return order;
         });
     }
 
@@ -419,8 +419,8 @@ public class AfterDrop : MonoBehaviour
     }
 	public List<BlockField> GetFirstDrop(List<MatchBlock> blocks)
 	{
-		List<BlockField> byChooseStockBlocks = new List<BlockField>();
-		List<BlockField> dropedBlock = new List<BlockField>();
+		List<BlockField> remainingBlocks = new List<BlockField>();
+		List<BlockField> droppedBlocks = new List<BlockField>();
 		int x;
 		int y;
 		bool isEmpty = false;
@@ -433,37 +433,37 @@ public class AfterDrop : MonoBehaviour
 			if (field [x, y].IsEmpty) {
 				isEmpty = true;
 			} else {
-				byChooseStockBlocks.Add (field [x, y]);
+				remainingBlocks.Add (field [x, y]);
 			}
 		}
 
-		if (isEmpty == false || byChooseStockBlocks.Count == 0) 
+		if (isEmpty == false || remainingBlocks.Count == 0) 
 		{
 			return null;
 		}
 
-		byChooseStockBlocks.Sort ((BlockField a, BlockField b) => 
+		remainingBlocks.Sort ((BlockField a, BlockField b) => 
 		{
-			int num = 1;
+			int order = 1;
 
 			if (a.Y < b.Y)
 			{
-				num = -1;
+				order = -1;
 			}
 			else if (a.Y == b.Y)
 			{
-				num = 0;
+				order = 0;
 			}
 
-			return num;
+			return order;
 		});
 
 		int bottom = 0;
 
-		for(int i = 0 ; i < byChooseStockBlocks.Count ; i ++)
+		for(int i = 0 ; i < remainingBlocks.Count ; i ++)
 		{
-			x = byChooseStockBlocks[i].X;
-			y = byChooseStockBlocks [i].Y;
+			x = remainingBlocks[i].X;
+			y = remainingBlocks [i].Y;
 
 			bottom = GetBottom(x, y - 1);
 
@@ -476,9 +476,9 @@ public class AfterDrop : MonoBehaviour
 			field [x, bottom].SetBlockPosition (y);
 			field [x, y].SetEmpty ();
 
-			dropedBlock.Add (field [x, bottom]);
+			droppedBlocks.Add (field [x, bottom]);
 		}
 
-		return dropedBlock;
+		return droppedBlocks;
 	}
 }

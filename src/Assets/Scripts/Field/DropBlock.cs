@@ -7,13 +7,13 @@ public class DropBlock : MonoBehaviour
     private int width, height;
 
 	public int DropPointX;
-	private List<MatchBlock> dropedBlock;
+	private List<MatchBlock> droppedBlocks;
 
     public void Initialize(int w, int h, BlockField[,] f)
     {
-		if (dropedBlock == null) 
+		if (droppedBlocks == null) 
 		{
-			dropedBlock = new List<MatchBlock> ();
+			droppedBlocks = new List<MatchBlock> ();
 		}
 
 		ClearFirstDropBlock();
@@ -79,12 +79,12 @@ public class DropBlock : MonoBehaviour
 
 	public List<MatchBlock> GetCurrentDropBlock()
 	{
-		return dropedBlock;
+		return droppedBlocks;
 	}
 
     public void ClearFirstDropBlock()
     {
-		dropedBlock.Clear ();
+		droppedBlocks.Clear ();
     }
 
     // change CurrentBlock -> Field
@@ -106,7 +106,7 @@ public class DropBlock : MonoBehaviour
                 Instantiate(IngameManager.Instance.CurrentBlock.BlockFieldInfo[i].SingleBlock, IngameManager.Instance.BlockTrans));
 
             IngameManager.Instance.CurrentBlock.BlockFieldInfo[i].InActiveBlock();
-            dropedBlock.Add (new MatchBlock(locationX, locationY, color));
+            droppedBlocks.Add (new MatchBlock(locationX, locationY, color));
         }
     }
 

@@ -31,11 +31,8 @@ public class Health : MonoBehaviour
             }
             else
             {
-                IngameManager.Instance.UImanager.UpdateMyHealth((float)(CurrHealth) / (float)(MaxHealth), val);
+                IngameManager.Instance.UImanager.UpdateMyHealth((float)CurrHealth / MaxHealth, val);
             }
-        }
-        else
-        {
         }
     }
 }

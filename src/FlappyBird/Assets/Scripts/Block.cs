@@ -418,10 +418,8 @@ public class Block : MonoBehaviour
     void SetBlockColor(bool stoneMix)
     {
         List<COLOR> shuffledCol = null;
-        int itemCount = 0;
         int totalCount = Util.GetBlockLength(BlockType);
         shuffledCol = IngameManager.Instance.ShuffleColor();
-        itemCount = IngameManager.Instance.ScoreCtrl.WaveCount;
 
         for (int i = 0; i < Util.GetBlockLength(BlockType); i++)
         {

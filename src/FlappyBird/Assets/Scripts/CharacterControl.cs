@@ -12,19 +12,19 @@ public class CharacterControl : MonoBehaviour
     {
         if (player != null)
         {
-            GameObject plyer = Instantiate(player, PlayerTrans);
-            plyer.transform.localEulerAngles = Vector3.zero;
-            plyer.transform.localPosition = Vector3.zero;
+            GameObject playerGo = Instantiate(player, PlayerTrans);
+            playerGo.transform.localEulerAngles = Vector3.zero;
+            playerGo.transform.localPosition = Vector3.zero;
 
-            plyer.layer = LayerMask.NameToLayer("UI");
-            for (int i = 0; i < plyer.transform.childCount; i++)
+            playerGo.layer = LayerMask.NameToLayer("UI");
+            for (int i = 0; i < playerGo.transform.childCount; i++)
             {
-                plyer.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("UI");
+                playerGo.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("UI");
             }
 
-            plyer.transform.localScale = new Vector3(80.0f, 80.0f, 80.0f);
-            plyer.AddComponent<Character>();
-            playerCharacter = plyer.GetComponent<Character>();
+            playerGo.transform.localScale = new Vector3(80.0f, 80.0f, 80.0f);
+            playerGo.AddComponent<Character>();
+            playerCharacter = playerGo.GetComponent<Character>();
             playerCharacter.Initialize(false);
         }
 

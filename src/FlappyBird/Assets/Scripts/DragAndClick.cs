@@ -14,7 +14,7 @@ public class DragAndClick : MonoBehaviour
     private Vector2 movePos;
     private float beginTime, endTime;
     private float hMoveVal, vMoveVal, moveLength, clickGap;
-    private float rotateHMoveGap, rotateVMoveGap, dropHmoveGap, dropVMoveGap;
+    private float rotateHMoveGap, rotateVMoveGap, dropHMoveGap, dropVMoveGap;
     private float timeGap;
 
     private void Start()
@@ -24,7 +24,7 @@ public class DragAndClick : MonoBehaviour
 
         rotateHMoveGap = Gap * 0.7f;
         rotateVMoveGap = Gap;
-        dropHmoveGap = Gap;
+        dropHMoveGap = Gap;
         dropVMoveGap = Gap * 1.6f;
         clickGap = 10.0f;
         Util.DebugLog("CurrDrag sense: " + Gap);
@@ -113,7 +113,7 @@ public class DragAndClick : MonoBehaviour
                         }
                     }
 
-                    if (hMoveVal < dropHmoveGap && vMoveVal >= dropVMoveGap)
+                    if (hMoveVal < dropHMoveGap && vMoveVal >= dropVMoveGap)
                     {
                         beginPos = movePos;
 
