@@ -150,7 +150,7 @@ public class ComboScoreText : MonoBehaviour
         basicScoreTrans.gameObject.SetActive(true);
         if (type == ScoreControl.TYPE.COMBO)
         {
-            bonusScoreTrans.gameObject.SetActive(combo > 1 ? true : false);
+            bonusScoreTrans.gameObject.SetActive(combo > 1);
         }
         else if (type == ScoreControl.TYPE.NO_COMBO || type == ScoreControl.TYPE.LINE || type == ScoreControl.TYPE.LINE_DOUBLE ||
             type == ScoreControl.TYPE.LINE_TRIPLE || type == ScoreControl.TYPE.ALL_CLEAR || type == ScoreControl.TYPE.COLOR_CHANGE)

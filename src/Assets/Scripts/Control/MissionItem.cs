@@ -79,7 +79,7 @@ public class MissionItem : MonoBehaviour {
     public void SetProgress(int cur, int max, string name)
     {
         title.text = name;
-        timeBar.fillAmount = (float)cur / (float)max;
+        timeBar.fillAmount = (float)cur / max;
     }
     /// <summary>
     /// 타이머시에 [초] 까지 표기해주는 부분

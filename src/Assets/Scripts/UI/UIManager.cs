@@ -194,9 +194,9 @@ public class UIManager : MonoBehaviour
             ADxEvent.Instance.LoadRewarededVideo();
         }
     }
-    void GetRewardDiamond(string str)
+    void GetRewardDiamond(string result)
     {
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(result))
         {
             Util.DebugLog("Game Over Reward Ad watched !!");
             WatchRecoupAD = true;
@@ -237,9 +237,9 @@ public class UIManager : MonoBehaviour
             IngameManager.Instance.StateCtrl.StateChange(StateController.STATE.GAME_OVER_EFFECT);
         }
     }
-    void GetRewardResurrection(string str)
+    void GetRewardResurrection(string result)
     {
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(result))
         {
             Util.DebugLog("Game Over Resurrection Ad watched !!");
             IngameManager.Instance.StateCtrl.StateChange(StateController.STATE.AD_RESURRECTION);
@@ -608,14 +608,14 @@ public class UIManager : MonoBehaviour
         float delay = 0.5f;
         float tick = 0f;
         float time = WaveShowTime - delay;
-        Color str = WaveNoticeText.color;
-        Color chgCol = str;
-        float alphaVal = str.a;
+        Color startColor = WaveNoticeText.color;
+        Color chgCol = startColor;
+        float alphaVal = startColor.a;
 
         yield return new WaitForSeconds(delay);
         while (tick < time)
         {
-            chgCol.a = str.a - (tick * alphaVal);
+            chgCol.a = startColor.a - (tick * alphaVal);
             WaveNoticeText.color = chgCol;
             tick += Time.deltaTime;
             yield return null;
@@ -681,7 +681,6 @@ public class UIManager : MonoBehaviour
     {
         MyImage.sprite = img;
         MyID.text = id;
-        MyHealth.fillAmount = 1f;
         MyHealth.fillAmount = 1f;
     }
 
@@ -861,7 +860,7 @@ public class UIManager : MonoBehaviour
 
     public void ShowTimeBar(bool show)
     {
-        MyHealthObj.gameObject.SetActive(show);
+        MyHealthObj.SetActive(show);
         MyHealth.fillAmount = 1f;
     }
 

@@ -472,7 +472,7 @@ public class MatchLogic : MonoBehaviour
         return lineDic;
     }
 
-    public List<MatchBlock> GetChangedColorBlocks( int lineCount )
+    public List<MatchBlock> GetChangedColorBlocks( int matchCount )
     {
         List<MatchBlock> blocks = new List<MatchBlock>();
         List<MatchBlock> result = new List<MatchBlock>();
@@ -534,11 +534,11 @@ public class MatchLogic : MonoBehaviour
         {        
             int changeCnt = 0;
             
-            if( lineCount == 4 )
+            if( matchCount == 4 )
                 changeCnt = Util.RoundToInt( blocks.Count * IngameManager.Instance.FourMatchColorChange );
-            else if( lineCount == 5 )
+            else if( matchCount == 5 )
                 changeCnt = Util.RoundToInt( blocks.Count * IngameManager.Instance.FiveMatchColorChange );
-            else if( lineCount == 6 )
+            else if( matchCount == 6 )
                 changeCnt = Util.RoundToInt( blocks.Count * IngameManager.Instance.SixMatchColorChange );
             
             changeCnt = Mathf.Max( 1 , changeCnt );

@@ -192,12 +192,12 @@ public class MissionControl : MonoBehaviour
 
     public void DestOneShotMissionCheck(List<MatchBlock> list)
     {
-        for (int count = 0; count < curMissionList.Count; count++)
+        for (int i = 0; i < curMissionList.Count; i++)
         {
-            if (!isOneShotMission(curMissionList[count].type) || curMissionList[count].clear)
+            if (!isOneShotMission(curMissionList[i].type) || curMissionList[i].clear)
                 continue;
 
-            Mission target = curMissionList[count];
+            Mission target = curMissionList[i];
 
             if (list.Count >= target.count && target.color == list[0].Color)
             {

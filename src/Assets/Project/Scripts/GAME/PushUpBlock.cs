@@ -35,13 +35,11 @@ public class PushUpBlock : MonoBehaviour
 	public void AddBottomLine( List<MatchBlock> bList )
 	{
 		Block block = IngameManager.Instance.CurrentBlock;
-		List<Block.COLOR> colorlist = IngameManager.Instance.GetCurrentColorList();
 
 		GameObject obj = null;
 		int x,y;
 		Block.COLOR color = Block.COLOR.STONE;
 
-		int checkerInt = 0;
 		for( int i = 0 ; i<width ; ++i)
 		{
             BlockField f = new BlockField();

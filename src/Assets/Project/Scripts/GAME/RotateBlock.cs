@@ -87,13 +87,13 @@ public class RotateBlock : MonoBehaviour
 
 	public void RotateDropBlock( int length = 1 )
 	{
-		int a = LeftRotate ? length : -1 * length;
-		IngameManager.Instance.DropBlocks.DropPointX = ( IngameManager.Instance.DropBlocks.DropPointX + a + width ) % width;
+		int offset = LeftRotate ? length : -1 * length;
+		IngameManager.Instance.DropBlocks.DropPointX = ( IngameManager.Instance.DropBlocks.DropPointX + offset + width ) % width;
 
 		int checkerX;
 		for( int i = 0 ; i<IngameManager.Instance.CurrentBlock.BlockFieldInfo.Count ; ++i )
 		{
-			checkerX = ( IngameManager.Instance.CurrentBlock.BlockFieldInfo[i].X + a + width ) % width;
+			checkerX = ( IngameManager.Instance.CurrentBlock.BlockFieldInfo[i].X + offset + width ) % width;
 			IngameManager.Instance.CurrentBlock.BlockFieldInfo[i].X = checkerX;
 		}
 	}
@@ -127,20 +127,20 @@ public class RotateBlock : MonoBehaviour
 		{
 			return false;
 		}
-		int num = isLeft ? 1 : -1;
+		int direction = isLeft ? 1 : -1;
 
 		int tempX , tempY;
-		int checkerX , checkerY;
+		int offsetX;
 		for( int j = 0 ; j<Util.GetBlockLength( IngameManager.Instance.CurrentBlock.BlockType ); ++j )
 		{
 			for( int i = 1 ; i <= length ; ++i )
 			{
-				checkerY = num * i;
+				offsetX = direction * i;
 
                 tempX = IngameManager.Instance.CurrentBlock.BlockFieldInfo[j].X;
                 tempY = IngameManager.Instance.CurrentBlock.BlockFieldInfo[j].Y;
 
-                if ( !field[(tempX + checkerY + width) % width , tempY].IsEmpty )
+                if ( !field[(tempX + offsetX + width) % width , tempY].IsEmpty )
 				    return false;
 				
 			}

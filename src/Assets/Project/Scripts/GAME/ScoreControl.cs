@@ -85,7 +85,6 @@ public class ScoreControl : MonoBehaviour
 	public void AddScore( TYPE type , int basic = 0 )
 	{
 		int scoreVal;
-		var wave = (WaveCount - 1);
 
         switch( type )
         {
