@@ -64,7 +64,7 @@ namespace Example
             ui.ChapterList = Kit.Obj("ChapterList", panel, false);
             ui.ChapterTitleText = Kit.Add<Text>(ui.ChapterList.transform, "ChapterTitleText");
             ui.ChapterListItems = new ChapterListItem[4];
-            for (int i = 0; i < 4; i++) Kit.Wire(ui.ChapterListItems[i] = Kit.Add<ChapterListItem>(ui.ChapterList.transform, "Chapter" + (i + 1)));
+            for (int i = 0; i < ui.ChapterListItems.Length; i++) Kit.Wire(ui.ChapterListItems[i] = Kit.Add<ChapterListItem>(ui.ChapterList.transform, "Chapter" + (i + 1)));
 
             Transform user = (ui.UserInfoObj = Kit.Obj("UserInfo", uiT)).transform;
             ui.IdField = Kit.Add<InputField>(user, "IdField");
@@ -79,7 +79,7 @@ namespace Example
             ui.SearchText = Kit.Add<Text>(textAnim.transform, "SearchText");
             ui.TutorialObj = Kit.Obj("Tutorial", search);
             ui.TutorialObjArr = new GameObject[3];
-            for (int i = 0; i < 3; i++) ui.TutorialObjArr[i] = Kit.Obj("Tutorial" + (i + 1), ui.TutorialObj.transform);
+            for (int i = 0; i < ui.TutorialObjArr.Length; i++) ui.TutorialObjArr[i] = Kit.Obj("Tutorial" + (i + 1), ui.TutorialObj.transform);
             ui.EnemySlotEffect = Kit.Add<SlotEffect>(search, "EnemySlot", false);
             ui.EnemySlotEffect.EnemyObject = Kit.Obj("EnemySlotItem", templates, true, typeof(Image));
             ui.EnemySlotEffect.GridTrans = Kit.Obj("Grid", ui.EnemySlotEffect.transform).transform;

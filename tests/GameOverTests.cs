@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using STATE = StateController.STATE;
 
-// Game over (job 7) and the daily reward (job 14), run through the example's scenes as a player's commands would.
+// Game over and the daily reward, run through the example's scenes as a player's commands would.
 public class GameOverTests
 {
     static IngameManager Game => IngameManager.Instance;
@@ -49,7 +49,7 @@ public class GameOverTests
 
     static void EndByTheme() => Run("call IngameManager IngameManager.ForceClear", "wait 10");
 
-    static string Console(Action act)
+    static string Printed(Action act)
     {
         var text = new StringWriter();
         TextWriter old = System.Console.Out;
@@ -90,7 +90,7 @@ public class GameOverTests
         Assert.Equal("+10", UI.MyFeeText.text);
         Assert.Equal("110", UI.PlayerDiaText.text);
 
-        string log = Console(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
+        string log = Printed(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
         Assert.DoesNotContain("interstitial shown", log); // first play
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal("110", Lobby.DiamondText.text);
@@ -143,20 +143,20 @@ public class GameOverTests
         PlayerPrefs.SetInt("PlayCount", 3); // as if this were the third play
         EndByTheme();
         Assert.Equal("WORLD CLEAR !", UI.ResultText.text);
-        string log = Console(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
+        string log = Printed(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
         Assert.Contains("[ADxEvent] interstitial shown", log);
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
 
         Run("call LobbyManager LobbyManager.StartGame 0", "wait 3");
         EndByTheme(); // fourth play
-        log = Console(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
+        log = Printed(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
         Assert.DoesNotContain("interstitial shown", log);
 
         Play();
         DataManager.Instance.SetNoAds(true);
         PlayerPrefs.SetInt("PlayCount", 3);
         EndByTheme();
-        log = Console(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
+        log = Printed(() => Run("call IngameManager IngameManager.BackToLobby", "wait 1"));
         Assert.Contains("Noads Activate", log);
         Assert.DoesNotContain("interstitial shown", log);
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);

@@ -179,7 +179,7 @@ public class IngameTests
             Assert.Contains("ColorChangeObjLabel: COLOR CHANGE !", seen);
             Assert.Contains(texts[run], seen);
             Assert.True(gm.ScoreCtrl.Score - score >= run, run + " run scored " + (gm.ScoreCtrl.Score - score));
-            Assert.True(gm.Field[(x + 9) % 12, 0].BlockColor == c || gm.Field[(x + 7) % 12, 0].BlockColor == c); // one other block took the run's colour
+            Assert.True(gm.Field[(x + 9) % gm.Width, 0].BlockColor == c || gm.Field[(x + 7) % gm.Width, 0].BlockColor == c); // one other block took the run's colour
         }
         Assert.Empty(Host.Errors);
     }

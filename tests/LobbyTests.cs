@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using BUTTON = LobbyUIManager.BUTTON;
 
-// The lobby jobs, run through the example's scenes as a player's commands would.
+// The lobby, run through the example's scenes as a player's commands would.
 public class LobbyTests
 {
     static LobbyUIManager UI => LobbyManager.Instance.UImanager;

@@ -5,7 +5,7 @@ using Xunit;
 using COLOR = Block.COLOR;
 using STATE = StateController.STATE;
 
-// The rules the play jobs rest on, on the ingame scene's own parts (no frames run unless said).
+// The play rules, on the ingame scene's own parts (no frames run unless said).
 public class PlayRuleTests
 {
     [Fact]

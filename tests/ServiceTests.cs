@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
-// Issue 8: jobs 20-23 (tracking, timers, the iOS leaderboard, the ingame characters) through the components as their
-// callers use them after the boot scene has started; jobs 15-16 (guest id, Facebook, leaderboards) from the lobby's buttons.
+// Tracking, timers, the iOS leaderboard and the ingame characters through the components as their callers use them
+// after the boot scene has started; the guest id, Facebook and leaderboards from the lobby's buttons.
 public class ServiceTests
 {
     // What the stand-ins (and Debug) printed while the action ran.
@@ -23,7 +23,7 @@ public class ServiceTests
 
     static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
-    // ---- 20 TrackController ----
+    // ---- TrackController ----
     [Fact]
     public void TrackingReachesTapjoyAndFacebookWithMoneyKindsPurchaseCohortAndPlacement()
     {
@@ -66,7 +66,7 @@ public class ServiceTests
         Assert.DoesNotContain("Amount=5", printed);
     }
 
-    // ---- 21 Timer ----
+    // ---- Timer ----
     [Fact]
     public void TimerTellsADayPassedAfterPlayAndCountsHoursAndTimeLeft()
     {
@@ -114,7 +114,7 @@ public class ServiceTests
         Assert.Equal(timer.CurrentSeconds.ToString(), Util.LoadStringData("TodayInfo"));
     }
 
-    // ---- 22 IOSLeaderboard ----
+    // ---- IOSLeaderboard ----
     static void SignedOut() => typeof(IOSLeaderboard).GetProperty("Loggedin").SetValue(null, false);
 
     [Fact]
@@ -184,7 +184,7 @@ public class ServiceTests
         Assert.Equal(2, shown);
     }
 
-    // ---- 23 CharacterControl ----
+    // ---- CharacterControl ----
     [Fact]
     public void CharactersArePlacedOnTheUILayerAndPlayTheirAnimations()
     {
@@ -217,7 +217,7 @@ public class ServiceTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- 15 / 16 from the lobby's buttons ----
+    // ---- guest id, Facebook and leaderboards from the lobby's buttons ----
     static void Lobby()
     {
         Scenes.Start(1);
@@ -298,7 +298,7 @@ public class ServiceTests
         });
         Assert.Contains("[Play Games] score 1000 reported to 'YOUR_WORLD1_LEADERBOARD_ID'", printed);
         Assert.Contains("[Play Games] achievement 'YOUR_WORLD1_CLEAR_ACHIEVEMENT_ID' progress 100% (unlocked)", printed);
-        Assert.Contains("[Tapjoy] placement World1Clear shown", printed); // job 20 from the scene
+        Assert.Contains("[Tapjoy] placement World1Clear shown", printed); // the placement, from the scene
 
         Commands.Run("call IngameManager IngameManager.BackToLobby");
         Commands.Run("wait 2");

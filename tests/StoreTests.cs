@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// The store jobs through the example's lobby: profiles, stars, ad rewards, no-ads, buying a world.
+// The store through the example's lobby: profiles, stars, ad rewards, no-ads, buying a world.
 public class StoreTests
 {
     static LobbyUIManager UI => LobbyManager.Instance.UImanager;
