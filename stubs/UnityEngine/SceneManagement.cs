@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
         public static void LoadScene(int sceneBuildIndex) => pendingLoad = sceneBuildIndex;
-        public static void LoadScene(string sceneName) => pendingLoad = Array.IndexOf(sceneNames, sceneName);
 
         internal static void Reset()
         {
