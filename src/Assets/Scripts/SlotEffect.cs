@@ -27,14 +27,14 @@ public class SlotEffect : MonoBehaviour
     void InstancingEnemyObj()
     {
         CharacterItemInfo[] characters = DataManager.Instance.StoreProfiles;
-        GameObject temp = null;
+        GameObject enemy = null;
         for (int i = 0; i < characters.Length; i++)
         {
-            temp = GameObject.Instantiate(EnemyObject, GridTrans) as GameObject;
-            temp.GetComponent<Image>().sprite = characters[i].CharacterSpr;
-            temp.transform.localPosition = new Vector3(0, (i - 1) * YSize, 0);
-            temp.name = i.ToString();
-            enemyList.Add(temp);
+            enemy = GameObject.Instantiate(EnemyObject, GridTrans);
+            enemy.GetComponent<Image>().sprite = characters[i].CharacterSpr;
+            enemy.transform.localPosition = new Vector3(0, (i - 1) * YSize, 0);
+            enemy.name = i.ToString();
+            enemyList.Add(enemy);
 
         }
 
@@ -103,8 +103,6 @@ public class SlotEffect : MonoBehaviour
         tick = 0;
 
         int nearidx = GetNearChild();
-
-        Vector3 matchPosition = GridTrans.GetChild(nearidx).localPosition;
 
         DataManager.Instance.SetEnemySprite(GridTrans.GetChild(nearidx).GetComponent<Image>().sprite);
 

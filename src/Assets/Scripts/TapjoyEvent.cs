@@ -33,9 +33,9 @@ public class TapjoyEvent : MonoBehaviour
 
         TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL
             , "AppLaunch", string.Empty, string.Empty
-            , string.Empty, System.Convert.ToInt64(0)
-            , string.Empty, System.Convert.ToInt64(0)
-            , string.Empty, System.Convert.ToInt64(0));
+            , string.Empty, 0
+            , string.Empty, 0
+            , string.Empty, 0);
 
         CreatePlacements();
     }

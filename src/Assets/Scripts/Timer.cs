@@ -69,7 +69,7 @@ public class Timer : MonoBehaviour {
 
         string serverTime = Util.LoadStringData("TodayInfo");
 
-        if (string.IsNullOrEmpty(serverTime) || serverTime == string.Empty || serverTime == "0")
+        if (string.IsNullOrEmpty(serverTime) || serverTime == "0")
         {
             SaveCurrentSeconds();
             return true;
@@ -151,7 +151,7 @@ public class Timer : MonoBehaviour {
         string savedTime = Util.LoadStringData("TodayInfo");
 
         //충전이 기록되지 않음
-        if (string.IsNullOrEmpty(savedTime) || savedTime == string.Empty || savedTime == "0")
+        if (string.IsNullOrEmpty(savedTime) || savedTime == "0")
             return -1;
 
         long chargeTime = DAY_SECONDS + System.Convert.ToInt64(savedTime);
@@ -175,7 +175,7 @@ public class Timer : MonoBehaviour {
         if(string.IsNullOrEmpty(time) || time == "0" || time == " ")
         {
             TimeSpan timeSpan = DateTime.Now - DataManager.Instance.TimeBegin;
-            long timer = (long)timeSpan.TotalSeconds - 3600;
+            long timer = (long)timeSpan.TotalSeconds - HOUR_SECONDS;
 
             Util.SaveStringData(playerPrefsID, timer.ToString());
         }
@@ -199,7 +199,7 @@ public class Timer : MonoBehaviour {
         TimeSpan timeSpan = DateTime.Now - DataManager.Instance.TimeBegin;
         long timer = (long)timeSpan.TotalSeconds;
         
-        if (timer - System.Convert.ToInt64(time) >= 3600)
+        if (timer - System.Convert.ToInt64(time) >= HOUR_SECONDS)
             return true;
         else
             return false;

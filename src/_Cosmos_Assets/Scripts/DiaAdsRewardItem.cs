@@ -65,8 +65,8 @@ public class DiaAdsRewardItem : MonoBehaviour
 
     private void ActivePage(bool act)
     {
-        On.gameObject.SetActive(act);
-        Off.gameObject.SetActive(!act);
+        On.SetActive(act);
+        Off.SetActive(!act);
         GetComponent<Button>().interactable = act;
     }
 
@@ -116,9 +116,9 @@ public class DiaAdsRewardItem : MonoBehaviour
             return;
     }
 
-    void RewardCallback(string str)
+    void RewardCallback(string result)
     {
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(result))
         {
             Util.SaveIntData(transform.name, Timer.Instance.GetCurrentSeconds() + TimeGap);
             UpdateTimer();

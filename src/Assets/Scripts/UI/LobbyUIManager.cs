@@ -109,7 +109,7 @@ public class LobbyUIManager : MonoBehaviour
             { BlockIcons[i].SetActive(false); }
 
             conditionObj.SetActive(false);
-            Btns[6].SetActive(false);
+            Btns[(int)BUTTON.INPUT_NAME].SetActive(false);
             PlayButtonObj.SetActive(false);
         }
         else
@@ -176,10 +176,10 @@ public class LobbyUIManager : MonoBehaviour
         }
     }
 
-    void CloseDailyRewardWithAds(string success)
+    void CloseDailyRewardWithAds(string result)
     {
-        Util.DebugLog("Rewards Ad callback: " + success);
-        if (string.IsNullOrEmpty(success))
+        Util.DebugLog("Rewards Ad callback: " + result);
+        if (string.IsNullOrEmpty(result))
         {
             DataManager.Instance.UpdateDiamondData(LobbyManager.Instance.DailyRewardDiamond * 3, TrackController.INGAME_MONEY.DAILY_ADS);
         }
@@ -347,7 +347,7 @@ public class LobbyUIManager : MonoBehaviour
     public void ShowBuyItemPopup(bool show)
     {
         CharacterGridItem char_item = LobbyManager.Instance.curCharacterItem;
-        buyItemText.text = string.Format(string.Format("BUY WITH {0} STARS?", char_item.ConditionValue));
+        buyItemText.text = string.Format("BUY WITH {0} STARS?", char_item.ConditionValue);
         buyItemPopupObj.SetActive(show);
     }
 
@@ -722,7 +722,7 @@ public class LobbyUIManager : MonoBehaviour
             string keyName =
                 DataManager.Instance.GetLeaderBoardId(
                     LobbyManager.Instance.StageList.GetCurrStage().StageNumber);
-            MultiPlatformSocial.Instance.ShowLeaderboardUI(keyName, (System.Action<string>)null); 
+            MultiPlatformSocial.Instance.ShowLeaderboardUI(keyName, null); 
         }
     }
 

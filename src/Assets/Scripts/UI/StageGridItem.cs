@@ -52,7 +52,7 @@ public class StageGridItem : MonoBehaviour
 
     public bool IsOpen { get; private set; }
     public bool ShowConditionSlider { get; private set; }
-    public int CurrentCondtionNum { get; private set; }
+    public int CurrentConditionNum { get; private set; }
     public BGShaderInfo BGShader { get; private set; }
 
     public int MinimumDia = 100;              // 맨 아래 자리에서 최소 얼마만큼의 재화가 있어야 들어갈 수 있는지.
@@ -126,9 +126,7 @@ public class StageGridItem : MonoBehaviour
 
     public bool CanBuy()
     {
-        bool chk = (DataManager.Instance.Diamond >= openPrice);
-        
-        return chk;
+        return DataManager.Instance.Diamond >= openPrice;
     }
 
     #endregion
@@ -144,7 +142,7 @@ public class StageGridItem : MonoBehaviour
                 }
                 return false;
             case OPEN_CONDITION.DIAMOND:
-                CurrentCondtionNum = DataManager.Instance.Diamond;
+                CurrentConditionNum = DataManager.Instance.Diamond;
 				if (DataManager.Instance.Diamond >= MinimumDia)
 				{
 					return true;
@@ -167,14 +165,14 @@ public class StageGridItem : MonoBehaviour
         switch (Condition)
         {
             case OPEN_CONDITION.DIAMOND:
-                CurrentCondtionNum = DataManager.Instance.Diamond;
+                CurrentConditionNum = DataManager.Instance.Diamond;
                 break;
 			case OPEN_CONDITION.LOCK_ALWAYS:
                 IsOpen = false;
-                CurrentCondtionNum = 0;
+                CurrentConditionNum = 0;
                 break;
 			default:
-                CurrentCondtionNum = 0;
+                CurrentConditionNum = 0;
                 break;
         }
     }
@@ -197,16 +195,16 @@ public class StageGridItem : MonoBehaviour
     public IEnumerator MoveRight(float space)
     {
         float tick = 0;
-        Vector3 str = transform.localPosition;
-        Vector3 move = str;
-        Vector3 target = str;
+        Vector3 start = transform.localPosition;
+        Vector3 move = start;
+        Vector3 target = start;
         target.x += space;
 
-        float moveVal = (target.x - str.x) / LobbyManager.Instance.StageDragTime;
+        float moveVal = (target.x - start.x) / LobbyManager.Instance.StageDragTime;
 
         while (tick < LobbyManager.Instance.StageDragTime)
         {
-            move.x = str.x + (moveVal * tick);
+            move.x = start.x + (moveVal * tick);
             transform.localPosition = move;
             tick += Time.deltaTime;
             yield return null;
@@ -220,16 +218,16 @@ public class StageGridItem : MonoBehaviour
     public IEnumerator MoveLeft(float space)
     {
         float tick = 0;
-        Vector3 str = transform.localPosition;
-        Vector3 move = str;
-        Vector3 target = str;
+        Vector3 start = transform.localPosition;
+        Vector3 move = start;
+        Vector3 target = start;
         target.x -= space;
 
-        float moveVal = (target.x - str.x) / LobbyManager.Instance.StageDragTime;
+        float moveVal = (target.x - start.x) / LobbyManager.Instance.StageDragTime;
 
         while (tick < LobbyManager.Instance.StageDragTime)
         {
-            move.x = str.x + (moveVal * tick);
+            move.x = start.x + (moveVal * tick);
             transform.localPosition = move;
             tick += Time.deltaTime;
             yield return null;

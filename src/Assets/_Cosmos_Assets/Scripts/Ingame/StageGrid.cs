@@ -67,12 +67,12 @@ public class StageGrid : MonoBehaviour
 
     public StageGridItem GetRandomStage(int _origin)
     {
-        int tempInt = _origin;
+        int randomIndex = _origin;
         do
         {
-            tempInt = Random.Range(0, GridItem.Count);
-        } while (tempInt == _origin);
-        return GridItem[tempInt];
+            randomIndex = Random.Range(0, GridItem.Count);
+        } while (randomIndex == _origin);
+        return GridItem[randomIndex];
     }
 
     public StageGridItem GetCurrStage()
