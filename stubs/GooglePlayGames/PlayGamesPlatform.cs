@@ -22,7 +22,7 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform : LocalSocialPlatform
+    public class PlayGamesPlatform : Local
     {
         static PlayGamesPlatform instance;
         public static bool DebugLogEnabled;

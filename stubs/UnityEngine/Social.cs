@@ -12,7 +12,7 @@ namespace UnityEngine
     public static class Social
     {
         static ISocialPlatform active;
-        public static ISocialPlatform Active { get => active ??= new LocalSocialPlatform(); set => active = value; }
+        public static ISocialPlatform Active { get => active ??= new Local(); set => active = value; }
         public static ILocalUser localUser => Active.localUser;
 
         public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
@@ -87,15 +87,15 @@ namespace UnityEngine.SocialPlatforms
     }
 
     // The platform of this machine: keeps every board's best score per user and each achievement's progress.
-    public class LocalSocialPlatform : ISocialPlatform
+    public class Local : ISocialPlatform
     {
         protected readonly string platformName;
         readonly LocalUser user;
         readonly Dictionary<string, List<Score>> boards = new Dictionary<string, List<Score>>();
         readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
 
-        public LocalSocialPlatform() : this("Social", "local-player", "Player") { }
-        protected LocalSocialPlatform(string platformName, string userId, string userName)
+        public Local() : this("Social", "local-player", "Player") { }
+        protected Local(string platformName, string userId, string userName)
         {
             this.platformName = platformName;
             user = new LocalUser(platformName, userId, userName);
